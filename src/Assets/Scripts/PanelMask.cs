@@ -1,0 +1,64 @@
+using UnityEngine;
+
+public class ItselfMask : MonoBehaviour
+{
+
+    // Use this for initialization
+    void Start()
+    {
+        DontDestroyOnLoad(this);
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+}
+
+public class PanelMask
+{
+
+    private static PanelMask pm = new PanelMask();
+
+    private GameObject masker;
+
+    private PanelMask()
+    {
+
+        masker = GameObject.FindGameObjectWithTag("masker");
+
+    }
+
+    public static PanelMask getInstance()
+    {
+
+        return pm;
+
+    }
+
+    public void maskAll()
+    {
+
+        if (masker != null)
+        {
+
+            masker.GetComponent<MeshRenderer>().enabled = true;
+
+        }
+
+    }
+
+    public void unMaskAll()
+    {
+
+        if (masker != null)
+        {
+
+            masker.GetComponent<MeshRenderer>().enabled = false;
+
+        }
+
+    }
+
+}
