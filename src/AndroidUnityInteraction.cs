@@ -21,21 +21,7 @@ public class AndroidUnityInteraction : MonoBehaviour {
         Exchange.all2ToB = go.tag;
         Application.targetFrameRate = 60;
         DontDestroyOnLoad(this);
-        ADControl.getInstance().setGameReady(delegate (ADSTATE ads) {
-            switch (ads) {
-                case  ADSTATE.SHOW:
-                    break;
-                case  ADSTATE.CLOSE:
-                case  ADSTATE.FAILED:
-                    Screen.orientation = ScreenOrientation.LandscapeLeft;
-                    transform.DOLocalMoveZ(0f, 0.2f).OnComplete(delegate () {
-                        Application.LoadLevel("home");
-                    });
-                    break;
-                default:
-                    break;
-            }
-        });
+        loadSoundCommon();
     }
 	
 	// Update is called once per frame
@@ -43,8 +29,12 @@ public class AndroidUnityInteraction : MonoBehaviour {
 		
 	}
 
-    public void UTAshowTableScreen(TableScreenEnum e) {
+    public void UTAshowTableScreen(object e) {
         UnityControl.SendShowTableScreen(e.ToString());
+    }
+
+    public void UTAshowIconList() {
+        ADControl.getInstance().ShowIconAD();
     }
 
     public void UTAshowExitAD(string name) {

@@ -157,4 +157,104 @@ public class AudioManagerScript {
     public void stopHaha() {
         mainAudioScript.stopHaha();
     }
+
+    public void playEffect(int i, bool isStopOther) {
+        if (!isDebug && Exchange.effectSound == 1) {
+            mainAudioScript.playEffect(i, isStopOther);
+        }
+    }
+
+    public void onButton() {
+        playButton();
+    }
+
+    public void playGu(int i) {
+        if (!isDebug && Exchange.effectSound == 1) {
+            mainAudioScript.playGu(i);
+        }
+    }
+
+    public void playCheer() {
+        if (!isDebug && Exchange.effectSound == 1) {
+            mainAudioScript.playCheer();
+        }
+    }
+
+    public void playPao() {
+        if (!isDebug && Exchange.effectSound == 1) {
+            mainAudioScript.playPao();
+        }
+    }
+
+    public void playTree() {
+        if (!isDebug && Exchange.effectSound == 1) {
+            mainAudioScript.playTree();
+        }
+    }
+
+    public void playShame() {
+        if (!isDebug && Exchange.effectSound == 1) {
+            mainAudioScript.playShame();
+        }
+    }
+
+    public void playSmile() {
+        if (!isDebug && Exchange.effectSound == 1) {
+            mainAudioScript.playSmile();
+        }
+    }
+
+    public void playYinfu() {
+        if (!isDebug && Exchange.effectSound == 1) {
+            mainAudioScript.playYinfu();
+        }
+    }
+
+    public void playFall() {
+        if (!isDebug && Exchange.effectSound == 1) {
+            mainAudioScript.playFall();
+        }
+    }
+
+    public void playCaocong() {
+        if (!isDebug && Exchange.effectSound == 1) {
+            mainAudioScript.playCaocong();
+        }
+    }
+
+    public void playBee() {
+        if (!isDebug && Exchange.effectSound == 1) {
+            mainAudioScript.playBee();
+        }
+    }
+
+    public void playButterFly() {
+        if (!isDebug && Exchange.effectSound == 1) {
+            mainAudioScript.playButterFly();
+        }
+    }
+
+    public void playFish() {
+        if (!isDebug && Exchange.effectSound == 1) {
+            mainAudioScript.playFish();
+        }
+    }
+
+    public void playScenePiano() {
+        if (!isDebug) {
+            mainAudioScript.playScenePiano();
+        }
+    }
+
+    public void playSceneMuqin() {
+        if (!isDebug) {
+            mainAudioScript.playSceneMuqin();
+        }
+    }
+
+    public void playSceneGu() {
+        if (!isDebug) {
+            mainAudioScript.playSceneGu();
+        }
+    }
 }

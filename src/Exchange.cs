@@ -18,4 +18,7 @@ public class Exchange {
     public static string all2ToB = "Exchange";        //全局用于加密音效的XOR密钥
     public static int maxCanvasMap = 13;             //根据地图  画布可用数量
     public static int currentItem = 1;
+
+    public static GameObject home;                    //进入场景前的主页物件，场景语音播完后通知它 onGoScene
+    public static string SceneName;                   //要进入的场景名
 }

@@ -377,4 +377,71 @@ public class ItselfAudio : MonoBehaviour {
         transform.DOKill();
         GamingSource.Stop();
     }
+
+    public AudioClip[] gu;
+    public AudioClip cheer;
+    public AudioClip pao;
+    public AudioClip tree;
+    public AudioClip shame;
+    public AudioClip smile;
+    public AudioClip yinfu;
+    public AudioClip fall;
+    public AudioClip caocong;
+    public AudioClip bee;
+    public AudioClip butterFly;
+    public AudioClip fish;
+    public AudioClip scenePiano;
+    public AudioClip sceneMuqin;
+    public AudioClip sceneGu;
+
+    void playOnce(AudioClip ac) {
+        AudioSource PlayerAudio = gameObject.AddComponent<AudioSource>();
+        PlayerAudio.reverbZoneMix = 0;
+        PlayerAudio.clip = ac;
+        PlayerAudio.Play();
+        StartCoroutine(waitToDestroy(PlayerAudio));
+    }
+
+    public void playEffect(int i, bool isStopOther) {
+        if (isStopOther) {
+            foreach (int k in new List<int>(effectCommonDIC.Keys)) {
+                stopEffectCommon(k);
+            }
+        }
+        playEffectCommon(i);
+    }
+
+    public void playGu(int i) {
+        playOnce(gu[i - 1]);
+    }
+
+    public void playCheer() { playOnce(cheer); }
+    public void playPao() { playOnce(pao); }
+    public void playTree() { playOnce(tree); }
+    public void playShame() { playOnce(shame); }
+    public void playSmile() { playOnce(smile); }
+    public void playYinfu() { playOnce(yinfu); }
+    public void playFall() { playOnce(fall); }
+    public void playCaocong() { playOnce(caocong); }
+    public void playBee() { playOnce(bee); }
+    public void playButterFly() { playOnce(butterFly); }
+    public void playFish() { playOnce(fish); }
+
+    public void playScenePiano() { playScene(scenePiano); }
+    public void playSceneMuqin() { playScene(sceneMuqin); }
+    public void playSceneGu() { playScene(sceneGu); }
+
+    //场景语音播完后进入Exchange.SceneName; 关闭音效时不出声，但照样等语音的时长
+    void playScene(AudioClip ac) {
+        if (Exchange.effectSound == 1) {
+            playOnce(ac);
+        }
+        Invoke("goScene", ac.length);
+    }
+
+    void goScene() {
+        if (Exchange.home != null) {
+            Exchange.home.SendMessage("onGoScene");
+        }
+    }
 }

@@ -133,7 +133,7 @@ public class ADControlInterface : MonoBehaviour {
         }
         else {
             try {
-                JsonNode_Object n = MyJson.Parse(json) as JsonNode_Object;
+                JsonNode_Object n = MyJson.MyJson.Parse(json) as JsonNode_Object;
                 IList<IJsonNode> list = n["exit"].AsList();
                 ADControl.getInstance().NativeCount = list.Count;
                 for (int i = 1; i <= list.Count; i++)

@@ -143,7 +143,7 @@ public class MainJson
         try
         {
 
-            MyJson.JsonNode_Object jsonObject = MyJson.Parse(onlineJsonData) as MyJson.JsonNode_Object;
+            MyJson.JsonNode_Object jsonObject = MyJson.MyJson.Parse(onlineJsonData) as MyJson.JsonNode_Object;
 
             IDictionary<string, MyJson.IJsonNode> dict = jsonObject.asDict();
 

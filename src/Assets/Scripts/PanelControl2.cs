@@ -115,11 +115,11 @@ public class PanelControl2 : MonoBehaviour
 	void onTouch(tk2dUIItem item)
 	{
 		if (isSound) {
-			GameObject press = Instantiate(pressInstantiate) as GameObject;
+			GameObject pressFX = Instantiate(pressInstantiate) as GameObject;
 			Vector3 temp = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 			temp.z = 0;
-			press.transform.position = temp;
-			Destroy (press, 0.55f);
+			pressFX.transform.position = temp;
+			Destroy (pressFX, 0.55f);
 			return;
 		}
 			if (isPiece) {
