@@ -27,7 +27,7 @@ public static class Program {
         string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         switch (w[0]) {
             case "tap": Touch.Tap(Touch.Point(w[1])); return "";
-            case "drag": Touch.Drag(Touch.Point(w[1]), Touch.Point(w[2])); return "";
+            case "drag": Touch.Drag(w[1], w[2]); return "";
             case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); Engine.Step(); return "";
             case "wait": Engine.Run(float.Parse(w[1], CultureInfo.InvariantCulture)); return "";
             case "send":
@@ -62,6 +62,22 @@ public static class Touch {
     public static void Tap(Vector3 p) {
         Input.SetMousePosition(p); Input.PressMouse(); Engine.Step();
         Input.ReleaseMouse(); Engine.Step();
+    }
+
+    /// <summary>Drags a onto b (names or points). A sliced piece keeps the whole picture's centre as its position, so it is
+    /// gripped inside its polygon and dropped with its position on b's: where it fits against b.</summary>
+    public static void Drag(string a, string b) {
+        Vector3 from = Point(a), to = Point(b);
+        GameObject go = Find(a);
+        PolygonCollider2D col = go != null ? go.GetComponent<PolygonCollider2D>() : null;
+        if (col != null && col.points.Length > 0) {
+            Vector2 c = Vector2.zero;
+            foreach (Vector2 p in col.points) c += p;
+            Vector3 grip = Camera.main.WorldToScreenPoint(go.transform.TransformPoint(c / col.points.Length + col.offset)) - Camera.main.WorldToScreenPoint(go.transform.position);
+            grip.z = 0;
+            from += grip; to += grip;
+        }
+        Drag(from, to);
     }
 
     public static void Drag(Vector3 from, Vector3 to, int steps = 10) {

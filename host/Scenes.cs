@@ -2,6 +2,8 @@
 // scene's scripts find, with their inspector fields filled (placeholder clips and blank sprites for
 // the missing art). Shared by the start (Program) and the tests.
 using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -83,10 +85,20 @@ public static class Builders {
         Fresh();
     }
 
-    /// <summary>A new app process: the game's statics start over, finding the boot objects.</summary>
+    static Dictionary<FieldInfo, object> firstValues;
+
+    /// <summary>A new app process: the game's statics start over, its singletons finding the boot objects.</summary>
     static void Fresh() {
-        foreach (Type t in typeof(ADControl).Assembly.GetTypes())
-            if (t.TypeInitializer != null && !t.ContainsGenericParameters) t.TypeInitializer.Invoke(null, null);
+        Type[] types = typeof(ADControl).Assembly.GetTypes().Where(t => !t.Name.StartsWith("<") && !t.ContainsGenericParameters).ToArray();
+        IEnumerable<FieldInfo> statics = types.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            .Where(f => !f.IsLiteral && !f.IsInitOnly);
+        if (firstValues == null) {
+            foreach (Type t in types) RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+            firstValues = statics.Where(f => f.FieldType != f.DeclaringType).ToDictionary(f => f, f => f.GetValue(null));
+            return;
+        }
+        foreach (KeyValuePair<FieldInfo, object> kv in firstValues) kv.Key.SetValue(null, kv.Value);
+        foreach (FieldInfo f in statics.Where(f => f.FieldType == f.DeclaringType)) f.SetValue(null, Activator.CreateInstance(f.FieldType, true));
     }
 
     static void Home() {

@@ -7,9 +7,9 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 public static class TestScene {
-    /// <summary>A fresh phone: new data folder, boot scene built and run until `home` is loaded.</summary>
-    public static void Boot(SystemLanguage language = SystemLanguage.ChineseSimplified) {
-        string dir = Path.Combine(Path.GetTempPath(), "kidsmusic-test-" + System.Guid.NewGuid().ToString("N"));
+    /// <summary>A fresh phone (new data folder, or the given one: the next start), boot scene built and run until `home` is loaded.</summary>
+    public static void Boot(SystemLanguage language = SystemLanguage.ChineseSimplified, string dataDir = null) {
+        string dir = dataDir ?? Path.Combine(Path.GetTempPath(), "kidsmusic-test-" + System.Guid.NewGuid().ToString("N"));
         Builders.Start(dir, language);
         Run(1.5f);
     }

@@ -16,9 +16,9 @@ public class PanelPay : MonoBehaviour {
 	public void initDelegate(string type, string str, panelClose cb){
 		this.type = type;
 		callBack = cb;
-		transform.Find("price").name = "price " + ADControl.getInstance().PayValue;
-		transform.Find("qq").name = "QQ " + ADControl.getInstance().PayQQ;
-		transform.Find("userID").name = "ID " + ADControl.getInstance().PayUserID;
+		transform.Find("price").gameObject.name = "price " + ADControl.getInstance().PayValue;
+		transform.Find("qq").gameObject.name = "QQ " + ADControl.getInstance().PayQQ;
+		transform.Find("userID").gameObject.name = "ID " + ADControl.getInstance().PayUserID;
 	}
 
 	void panelAnimationOver(){

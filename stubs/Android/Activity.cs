@@ -15,13 +15,15 @@ namespace Android
         public static string iconSrc = "";
         /// <summary>The onChangePay text ("isPay_isShowPay_value_qq_id") sent when the game asks to pay; null: no answer.</summary>
         public static string payAnswer;
+        /// <summary>false: initAD gets no splash answer (tests then send it by hand).</summary>
+        public static bool answerSplash = true;
 
         static Activity() { Engine.onReset += Reset; }
 
         /// <summary>The host calls this when the engine starts: the Java bridge then reaches this activity.</summary>
         public static void Install() { AndroidJavaObject.router = route; }
 
-        public static void Reset() { receiver = ""; iconSrc = ""; payAnswer = null; }
+        public static void Reset() { receiver = ""; iconSrc = ""; payAnswer = null; answerSplash = true; }
 
         /// <summary>Unity's UnitySendMessage: the message arrives at the start of the next frame.</summary>
         public static void UnitySendMessage(string objectName, string method, string text) {
@@ -41,7 +43,7 @@ namespace Android
             switch (method) {
                 case "initAD":
                     receiver = (string)args[0];
-                    answer("onChangeSplashState", "fail");
+                    if (answerSplash) answer("onChangeSplashState", "fail");
                     return null;
                 case "getADControlName":
                     receiver = (string)args[0];

@@ -12,7 +12,9 @@ public class SlicedSprite : MonoBehaviour
     protected internal override string dumpInfo()
     {
         StringBuilder sb = new StringBuilder("sprite=" + spriteName + " piece=");
-        foreach (Vector2 v in polygon) sb.Append('(').Append(v.x.ToString("0.00", CultureInfo.InvariantCulture)).Append(',').Append(v.y.ToString("0.00", CultureInfo.InvariantCulture)).Append(')');
+        foreach (Vector2 v in polygon) sb.Append('(').Append(f(v.x)).Append(',').Append(f(v.y)).Append(')');
         return sb.ToString();
     }
+
+    static string f(float x) { return (System.Math.Round(x, 2) + 0.0).ToString("0.00", CultureInfo.InvariantCulture); }
 }

@@ -23,7 +23,7 @@ public static class SpriteSlicer2D
     {
         foreach (PolygonCollider2D col in Object.FindObjectsOfType<PolygonCollider2D>()) {
             GameObject go = col.gameObject;
-            if (!col.enabled || (!go.GetComponent<SlicedSprite>() && !go.GetComponent<SpriteRenderer>())) continue;
+            if (!col.enabled || !go.activeInHierarchy || (!go.GetComponent<SlicedSprite>() && !go.GetComponent<SpriteRenderer>())) continue;
             Transform t = go.transform;
             Vector2 a = t.InverseTransformPoint(worldStartPoint), b = t.InverseTransformPoint(worldEndPoint);
             List<Vector2>[] halves = split(col.points, a - col.offset, b - col.offset);

@@ -1,6 +1,6 @@
 // Stand-in for Unity's asset loading: Resources (files under Assets/Resources beside the program, plus assets the
 // host registers for missing art), AssetBundle (the stand-in's own format: a zip of asset files, WAV entries become
-// AudioClips) and WWW (files and http(s) read on a background thread, finished inside the frame loop).
+// AudioClips) and WWW (files read at once, http(s) on a background thread, finished inside the frame loop).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -109,10 +109,11 @@ namespace UnityEngine
 
         public WWW(string url) {
             this.url = url;
-            Task.Run(async () => {
+            bool web = url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase);
+            Func<Task> load = async () => {
                 byte[] b = null; string err = null;
                 try {
-                    if (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase)) {
+                    if (web) {
                         using (HttpResponseMessage r = await http.GetAsync(url)) {
                             if (r.IsSuccessStatusCode) b = await r.Content.ReadAsByteArrayAsync();
                             else err = (int)r.StatusCode + " " + r.ReasonPhrase;
@@ -123,7 +124,9 @@ namespace UnityEngine
                     }
                 } catch (Exception e) { err = e.Message; }
                 Engine.Post(() => { _bytes = b; error = err; isDone = true; });
-            });
+            };
+            // a file is read at once and done in the next frame, as on the phone; http waits for the network on a background thread
+            if (web) Task.Run(load); else load();
         }
 
         public byte[] bytes => _bytes ?? new byte[0];

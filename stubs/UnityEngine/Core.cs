@@ -12,7 +12,10 @@ namespace UnityEngine {
     public class Object {
         internal bool destroyed;
         string _name;
-        public string name { get { return _name ?? ""; } set { _name = value; } }
+        public string name {
+            get { Component c = this as Component; return c != null && c.gameObject != null ? c.gameObject.name : _name ?? ""; }
+            set { Component c = this as Component; if (c != null && c.gameObject != null) c.gameObject.name = value; else _name = value; }
+        }
         public int GetInstanceID() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
@@ -157,7 +160,7 @@ namespace UnityEngine {
         public GameObject gameObject { get { return _go; } }
         public Transform transform { get { return _go.transform; } }
         public string tag { get { return _go.tag; } set { _go.tag = value; } }
-        internal void attach(GameObject go) { _go = go; name = go.name; }
+        internal void attach(GameObject go) { _go = go; }
 
         public T GetComponent<T>() { return _go.GetComponent<T>(); }
         public Component GetComponent(Type type) { return _go.GetComponent(type); }

@@ -1,6 +1,6 @@
 // Stand-in for 2D Toolkit's touch UI (tk2dUIItem, tk2dButton, tk2dUIDragItem, tk2dUIScrollableArea and the
 // touch manager behind them): before each frame's Update, a press of the pointer goes to the nearest collider
-// under it (3D raycast or 2D point, per camera, Camera.main first); if that object has an enabled tk2dUIItem /
+// under it (3D raycast or 2D point, lowest z wins; per camera, Camera.main first); if that object has an enabled tk2dUIItem /
 // tk2dButton it is pressed (any other collider blocks the touch). The release goes to the pressed one, and is
 // a click when the pointer is still over it. Messages go to sendMessageTarget with the item as argument.
 using System;
@@ -120,15 +120,15 @@ static class tk2dUITouch {
     static GameObject under() {
         List<Camera> cams = new List<Camera>();
         if (Camera.main != null) cams.Add(Camera.main);
-        foreach (Camera c in UnityEngine.Object.FindObjectsOfType<Camera>()) if (c.enabled && !cams.Contains(c)) cams.Add(c);
+        foreach (Camera c in Camera.allCameras) if (!cams.Contains(c)) cams.Add(c);
         Vector3 mouse = Input.mousePosition;
         foreach (Camera cam in cams) {
             GameObject best = null;
-            float dist = float.MaxValue;
+            float z = float.MaxValue;
             RaycastHit hit;
-            if (Physics.Raycast(cam.ScreenPointToRay(mouse), out hit)) { best = hit.collider.gameObject; dist = hit.distance; }
+            if (Physics.Raycast(cam.ScreenPointToRay(mouse), out hit)) { best = hit.collider.gameObject; z = hit.point.z; }
             Collider2D c2 = Physics2D.OverlapPoint(cam.ScreenToWorldPoint(mouse));
-            if (c2 != null && c2.transform.position.z - cam.transform.position.z < dist) best = c2.gameObject;
+            if (c2 != null && c2.transform.position.z < z && c2.transform.position.z >= cam.transform.position.z) best = c2.gameObject;
             if (best != null) return best;
         }
         return null;
