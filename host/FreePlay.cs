@@ -52,8 +52,9 @@ public static class FreePlay {
         go.AddComponent<BoxCollider>().size = new Vector3(w, h, 0.2f);
         tk2dBaseSprite s = game == 11 ? (tk2dBaseSprite)go.AddComponent<tk2dSlicedSprite>() : go.AddComponent<tk2dSprite>();
         s.SetSprite(game == 12 ? "htt_key_white" : name);
-        go.AddComponent<tk2dSpriteAnimator>().clips.Add(new tk2dSpriteAnimationClip {
-            name = "play", fps = 12, frameCount = 6, wrapMode = tk2dSpriteAnimationClip.WrapMode.Once });
+        if (game != 6 && game != 8 && game != 11 && game != 12)   // these four show a tint, a circle or a key instead
+            go.AddComponent<tk2dSpriteAnimator>().clips.Add(new tk2dSpriteAnimationClip {
+                name = "play", fps = 12, frameCount = 6, wrapMode = tk2dSpriteAnimationClip.WrapMode.Once });
         tk2dUIItem ui = go.AddComponent<tk2dUIItem>();
         ui.sendMessageTarget = root;
         ui.SendMessageOnClickMethodName = "onClickItem";

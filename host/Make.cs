@@ -44,25 +44,39 @@ public static class Make {
         return go;
     }
 
-    public static GameObject ExitPrefab() {
-        GameObject p = Engine.Prefab("PanelExit");
-        p.AddComponent<PanelExit>();
+    /// <summary>A dialog prefab: PanelAnimation and the dialog's class on the root, buttons wired to the root.</summary>
+    static GameObject Dialog<T>(string name, string[] pictures, params string[] buttons) where T : Component {
+        GameObject p = Engine.Prefab(name);
+        p.AddComponent<PanelAnimation>();
+        p.AddComponent<T>();
+        foreach (string s in pictures) Sprite(s, p.transform, 0, 0.8f);
+        for (int i = 0; i < buttons.Length; i += 2) Button(buttons[i], p.transform, -1.5f + 3f * (i / 2), -1.2f, p, buttons[i + 1], 2f, 1f);
         return p;
+    }
+    public static GameObject ExitPrefab() {
+        return Dialog<PanelExit>("PanelExit", new[] { "tuichu", "fanhui", "xiuxi" }, "buttonClose", "onClose", "buttonQuit", "onQuit");
     }
     public static GameObject PayPrefab() {
-        GameObject p = Engine.Prefab("PanelPay");
-        p.AddComponent<PanelPay>();
-        return p;
+        return Dialog<PanelPay>("PanelPay", new[] { "price", "qq", "userID" }, "buttonClose", "onClose", "buttonBuy", "onBuy");
     }
     public static GameObject LoadingPrefab() {
-        GameObject p = Engine.Prefab("PanelLoading");
-        p.AddComponent<PanelLoading>();
+        GameObject p = Dialog<PanelLoading>("PanelLoading", new string[0]);
+        tk2dSpriteAnimator a = Sprite("loading", p.transform, 0, 0).AddComponent<tk2dSpriteAnimator>();
+        a.clips.Add(new tk2dSpriteAnimationClip { name = "loading", fps = 12, frameCount = 8, wrapMode = tk2dSpriteAnimationClip.WrapMode.Loop });
         return p;
     }
+    /// <summary>A Tile's picture holder: the child "sprite" that the downloaded picture goes to.</summary>
+    public static void Tile(GameObject go, float size) {
+        go.AddComponent<Tile>().size = size;
+        Obj("sprite", go.transform, 0, 0, -0.1f).AddComponent<SpriteRenderer>();
+    }
     public static GameObject WXPanel(Transform parent) {
-        GameObject p = Obj("panelWX", parent, 0, 0, -1);
-        p.AddComponent<Tile>();
+        GameObject p = Obj("panelWX", parent, 0, 0, -3);
+        p.AddComponent<PanelAnimation>();
+        Tile(p, 4f);
         p.AddComponent<PanelWX>();
+        Button("buttonOpen", p.transform, 0, -2.4f, p, "onOpen", 2f, 0.8f);
+        Button("buttonClose", p.transform, 2.4f, 2.4f, p, "onClose", 0.8f, 0.8f);
         p.SetActive(false);
         return p;
     }

@@ -119,8 +119,7 @@ public static class Builders {
         pm.buttonFeeds = Make.Button("buttonFeeds", r, 4.4f, -2.9f, root, "showFeeds");
         pm.buttonFeeds.SetActive(false);
         pm.buttonWX = Make.Button("buttonWX", r, 0, 2.9f, root, "showWX");
-        pm.buttonWX.AddComponent<Tile>();
-        pm.buttonWX.AddComponent<SpriteRenderer>();
+        Make.Tile(pm.buttonWX, 99f);
     }
 
     static void Menu() {

@@ -20,11 +20,6 @@ public class AndroidBridgeTests {
         Engine.Step(); Engine.Step();
     }
 
-    /// <summary>Runs frames until the condition holds, giving other threads (WWW) real time.</summary>
-    static void RunUntil(System.Func<bool> done) {
-        for (int i = 0; i < 300 && !done(); i++) { System.Threading.Thread.Sleep(5); Engine.Step(); }
-    }
-
     // The SDK's own "fail" answer at boot is BootLoadsHomeAndStartsTheTitleScreen (StartTests).
     [Fact]
     public void SplashCloseLoadsHomeShowAndPortraitDoNot() {
@@ -160,7 +155,7 @@ public class AndroidBridgeTests {
         Assert.False(Music.isPlaying);
         Assert.False(EffectPlaying("1"));
 
-        TestScene.Boot(dataDir: NewDataDir());
+        TestScene.Boot(dataDir: dir);
         Assert.Equal(0, Exchange.bgSound);
         Assert.Equal(0, Exchange.effectSound);
         Assert.False(Music.isPlaying);
@@ -184,7 +179,8 @@ public class AndroidBridgeTests {
         File.WriteAllBytes(icon, new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, 99, 0, 0, 0, 99 });
         Android.Activity.iconSrc = icon;
         Send("onChangeHomeButton", "{\"lefttop\":\"1\",\"righttop\":\"1\",\"rightbottom\":\"1\",\"leftbottom\":\"1\"}");
-        RunUntil(() => Home.buttonIcon.activeSelf);
+        TestScene.Run(0.2f);
+        Assert.True(Home.buttonIcon.activeSelf);
         TestScene.ClearLog();
         foreach (string b in new[] { "buttonOma", "buttonApps", "buttonIcon", "buttonParent" }) TestScene.Tap(b);
         Assert.Equal(new[] { "showGameCenter", "showGameRecommend", "showIconAD", "showParentsCenter" },

@@ -3,19 +3,12 @@ using UnityEngine;
 using Xunit;
 
 public class FreePlayTests {
-    // Boot loads `home` once the sound bundle is read on another thread: wait for it, or it can land after game<N>.
-    static void open(string scene) {
-        TestScene.Boot();
-        for (int i = 0; i < 5000 && Application.loadedLevelName != "home"; i++) { System.Threading.Thread.Sleep(1); Engine.Step(); }
-        Application.LoadLevel(scene);
-        TestScene.Run(0.5f);
-    }
     static Vector3 screen(Vector3 world) { Vector3 p = Camera.main.WorldToScreenPoint(world); return new Vector3(p.x, p.y, 0); }
     static Vector3 zone(string item, int z) { return screen(TestScene.Find(item).transform.Find(z.ToString()).position); }
 
     [Fact]
     public void PressPlaysTheClipTheAnimationFromFrameOneAndARisingNote() {
-        open("game1");
+        TestScene.Open("game1");
         Vector3 p = Touch.Point("t3");
         Touch.Tap(p);
         Assert.True(TestScene.Logged("play clips3 on PanelGame1"));
@@ -32,7 +25,7 @@ public class FreePlayTests {
 
     [Fact]
     public void SlidePlaysEachItemOnceAsItIsEnteredUntilRelease() {
-        open("game1");
+        TestScene.Open("game1");
         Touch.Drag(Touch.Point("t1"), Touch.Point("t3"), 30);
         Assert.Equal(1, TestScene.Count("play clips1 on"));
         Assert.Equal(1, TestScene.Count("play clips2 on"));
@@ -44,7 +37,7 @@ public class FreePlayTests {
 
     [Fact]
     public void ThePitchZoneUnderThePressChoosesTheClip() {
-        open("game3");
+        TestScene.Open("game3");
         Touch.Tap(zone("t2", 4));
         Assert.True(TestScene.Logged("play clip2s4 on PanelGame3"));
         TestScene.ClearLog();
@@ -56,7 +49,7 @@ public class FreePlayTests {
 
     [Fact]
     public void ModeLoadsThePuzzleAndBackAsksThenGoesToTheMenu() {
-        open("game4");
+        TestScene.Open("game4");
         TestScene.Tap("buttonMode");
         TestScene.Run(0.5f);
         Assert.Equal("game4_1", Application.loadedLevelName);
@@ -74,14 +67,12 @@ public class FreePlayTests {
     [InlineData(1)] [InlineData(2)] [InlineData(3)] [InlineData(4)] [InlineData(5)] [InlineData(6)]
     [InlineData(7)] [InlineData(8)] [InlineData(9)] [InlineData(11)] [InlineData(12)] [InlineData(13)]
     public void EveryFreePlaySceneSoundsItsInstrument(int game) {
-        open("game" + game);
+        TestScene.Open("game" + game);
         GameObject t1 = TestScene.Find("t1");
         Touch.Tap(t1.transform.Find("1") != null ? zone("t1", 1) : Touch.Point("t1"));
         Assert.True(TestScene.Logged(" on PanelGame" + game));
         Assert.NotNull(TestScene.Find("yinfu(Clone)"));
         tk2dBaseSprite s = t1.GetComponent<tk2dBaseSprite>();
-        TestScene.Run(0.3f); Touch.Drag(Touch.Point("t1"), Touch.Point("t2"), 20);
-        System.IO.File.WriteAllText("/tmp/h8dump" + game + ".txt", Engine.Dump() + string.Join("\n", Engine.log));
         if (game == 6 || game == 11) Assert.True(s.color.r < 0.7f);
         else if (game == 12) Assert.Equal("htt_key_white_press", s.spriteName);
         else if (game == 8) Assert.NotNull(TestScene.Find("circle(Clone)"));

@@ -170,15 +170,14 @@ public class OtherVersionTests {
             Assert.Null(TestScene.Find(b[2]));
         }
 
-        foreach (string role in new[] { "role2", "role3" }) {
+        foreach (string[] role in new[] { new[] { "role2", "smile" }, new[] { "role3", "shame" } }) {
             TestScene.ClearLog();
-            TestScene.Tap(role);
-            Assert.True(TestScene.Logged("animate " + role + " smile"));
-            Assert.False(TestScene.Logged("animate " + role + " normal"));
+            TestScene.Tap(role[0]);
+            Assert.True(TestScene.Logged("play " + role[1] + " on audio") && TestScene.Logged("animate " + role[0] + " smile"));
+            Assert.False(TestScene.Logged("animate " + role[0] + " normal"));
             TestScene.Run(0.6f);
-            Assert.True(TestScene.Logged("animate " + role + " normal"));
+            Assert.True(TestScene.Logged("animate " + role[0] + " normal"));
         }
-        Assert.True(TestScene.Logged("play smile on audio") && TestScene.Logged("play shame on audio"));
 
         TestScene.Tap("yinfu1");
         TestScene.Run(0.5f);

@@ -23,12 +23,6 @@ public class PanelExit : MonoBehaviour {
 			transform.Find(t).gameObject.SetActive(t.Equals(type));
 		}
 		transform.Find("buttonClose").gameObject.SetActive(!type.Equals("xiuxi"));
-		if (isSDK && type.Equals("tuichu")) {
-			GameObject android = GameObject.FindGameObjectWithTag("Android");
-			if (android != null) {
-				android.SendMessage("UTAshowExitAD", type);
-			}
-		}
 	}
 
 	void panelAnimationOver(){
