@@ -49,6 +49,9 @@ public static class Make {
         GameObject p = Engine.Prefab(name);
         p.AddComponent<PanelAnimation>();
         p.AddComponent<T>();
+        BoxCollider back = p.AddComponent<BoxCollider>();   // the dialog's backdrop: touches stop here
+        back.center = new Vector3(0, 0, 0.5f);
+        back.size = new Vector3(12.8f, 7.2f, 0.1f);
         foreach (string s in pictures) Sprite(s, p.transform, 0, 0.8f);
         for (int i = 0; i < buttons.Length; i += 2) Button(buttons[i], p.transform, -1.5f + 3f * (i / 2), -1.2f, p, buttons[i + 1], 2f, 1f);
         return p;

@@ -63,7 +63,7 @@ public static class Builders {
         ia.GamingSource = audio.AddComponent<AudioSource>();
         foreach (FieldInfo f in typeof(ItselfAudio).GetFields())
             if (f.FieldType == typeof(AudioClip) && f.GetValue(ia) == null) f.SetValue(ia, Make.Clip(f.Name, 1f));
-        ia.effects = Make.Clips("effect", 5, 2f);
+        ia.effects = Make.Clips("effect", 11, 2f);
         ia.canvasButton = Make.Clips("canvas", 12, 1f);
         ia.haha = Make.Clips("haha", 6, 1.5f);
         ia.bg = Make.Clips("bg", 3, 30f);

@@ -54,6 +54,7 @@ public class AndroidBridgeTests {
         TestScene.ClearLog();
         TestScene.Tap("quit");
         Assert.True(TestScene.Logged("SDK hideBanner(True)"));
+        TestScene.Run(0.5f);
         Application.LoadLevel("menu");
         TestScene.Run(0.5f);
         Assert.True(TestScene.Logged("SDK showBanner(TOP)"));

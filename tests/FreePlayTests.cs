@@ -9,8 +9,7 @@ public class FreePlayTests {
     [Fact]
     public void PressPlaysTheClipTheAnimationFromFrameOneAndARisingNote() {
         TestScene.Open("game1");
-        Vector3 p = Touch.Point("t3");
-        Touch.Tap(p);
+        TestScene.Tap("t3");
         Assert.True(TestScene.Logged("play clips3 on PanelGame1"));
         tk2dSpriteAnimator a = TestScene.Find("t3").GetComponent<tk2dSpriteAnimator>();
         Assert.True(a.Playing);

@@ -287,30 +287,34 @@ public class OtherVersionTests {
         Engine.Step();
         Assert.NotEqual(c, Get<tk2dSprite>("gu").color);
 
-        for (int i = 1; i <= 8; i++) {
-            TestScene.ClearLog();
-            TestScene.Tap(i.ToString());
-            Assert.True(TestScene.Logged("play gu" + i + " on audio"));
-            Assert.True(Vector3.Distance(TestScene.Find("guTX(Clone)").transform.position, g.buttons[i - 1].transform.position) < 0.2f);
-            TestScene.Run(0.5f);
-            Assert.Null(TestScene.Find("guTX(Clone)"));
-        }
         string other = g.buttons.First(b => b.name != lit()).name;
-        TestScene.ClearLog();
         TestScene.Tap(other);
+        Assert.True(TestScene.Logged("play gu" + other + " on audio"));
         Assert.False(TestScene.Logged("animate role1"));
-
         var seen = new System.Collections.Generic.HashSet<string>();
-        for (int hits = 0; hits < 20 && !TestScene.Logged("play cheer on audio"); hits++) {
+        for (int hits = 1; hits <= 20; hits++) {
+            Assert.False(TestScene.Logged("play cheer on audio"));
             seen.Add(lit());
             TestScene.ClearLog();
             TestScene.Tap(lit());
             Assert.True(TestScene.Logged("animate role1 normal") && TestScene.Logged("animate role2 normal"));
         }
-        Assert.True(seen.Count > 1 && TestScene.Logged("play cheer on audio"));
-        Assert.True(TestScene.Logged("play pao on audio") && TestScene.Find("lihua2").activeSelf && Locked());
+        Assert.True(seen.Count > 1);
+        Assert.True(TestScene.Logged("play cheer on audio") && TestScene.Logged("play pao on audio"));
+        Assert.True(TestScene.Find("lihua2").activeSelf && Locked());
         TestScene.Run(3.1f);
         Assert.False(Locked());
+
+        for (int i = 1; i <= 8; i++) {
+            TestScene.ClearLog();
+            TestScene.Tap(i.ToString());
+            Assert.True(TestScene.Logged("play gu" + i + " on audio"));
+            Assert.True(Vector3.Distance(TestScene.Find("guTX(Clone)").transform.position, g.buttons[i - 1].transform.position) < 0.2f);
+            TestScene.Run(0.3f);
+            if (i >= 6) Assert.NotEqual(0f, TestScene.Find("t" + (i == 6 ? 1 : i - 4)).transform.localEulerAngles.z);   // 6, 7, 8 shake t1, t3, t4
+            TestScene.Run(0.2f);
+            Assert.Null(TestScene.Find("guTX(Clone)"));
+        }
 
         TestScene.Tap("tree1");
         Assert.True(TestScene.Logged("play tree on audio") && !Get<TweenRotation>("tree1").enabled);

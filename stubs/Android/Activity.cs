@@ -34,7 +34,9 @@ namespace Android
         }
 
         static void answer(string method, string text) {
-            if (receiver != "") UnitySendMessage(receiver, method, text);
+            if (receiver == "") return;
+            Engine.Log("SDK answers " + method + "(" + text + ")");
+            UnitySendMessage(receiver, method, text);
         }
 
         static object route(string className, string method, object[] args) {

@@ -523,18 +523,10 @@ namespace UnityEngine {
         internal static void destroyNow(Object obj) {
             if (!obj) return;
             if (obj is GameObject go) {
-                foreach (Transform c in go.transform.children.ToArray()) destroyNow(c.gameObject);
-                bool live = go.activeInHierarchy;
-                foreach (Component c in go.components.ToArray()) {
-                    if (c is Behaviour b && b.awoken) {
-                        if (live && b.enabled) call(b, "OnDisable");
-                        call(b, "OnDestroy");
-                    }
-                    c.destroyed = true;
-                }
-                go.destroyed = true;
-                if (go.transform._parent != null) go.transform._parent.children.Remove(go.transform);
-                roots.Remove(go);
+                // as Unity: the whole hierarchy gets OnDisable while all of it is still alive, then it is destroyed
+                foreach (GameObject g in walk(go).Where(x => x.activeInHierarchy).ToList())
+                    foreach (Component c in g.components.ToArray()) if (c is Behaviour b && b.awoken && b.enabled && !b.destroyed) call(b, "OnDisable");
+                destroyTree(go);
             } else if (obj is Component c) {
                 if (c is Transform) { Debug.LogError("Can't destroy Transform component of '" + c.name + "'."); return; }
                 if (c is Behaviour b && b.awoken) {
@@ -544,6 +536,17 @@ namespace UnityEngine {
                 c.destroyed = true;
                 c.gameObject.components.Remove(c);
             } else obj.destroyed = true;
+        }
+        static void destroyTree(GameObject go) {
+            if (go.destroyed) return;
+            foreach (Transform c in go.transform.children.ToArray()) destroyTree(c.gameObject);
+            foreach (Component c in go.components.ToArray()) {
+                if (c is Behaviour b && b.awoken && !c.destroyed) call(b, "OnDestroy");
+                c.destroyed = true;
+            }
+            go.destroyed = true;
+            if (go.transform._parent != null) go.transform._parent.children.Remove(go.transform);
+            roots.Remove(go);
         }
 
         // ---- reflection calls ----
