@@ -1,5 +1,4 @@
 // Menus and dialogs (issue 4): start, quit, pick a game, back, the rest reminder, pay, and the lock while a dialog slides.
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -14,6 +13,12 @@ public class MenuTests {
         Engine.Step(); Engine.Step();
     }
     static void Back() { Input.PressKey(KeyCode.Escape); Engine.Step(); }
+    /// <summary>Boots and goes to the menu as a child does: the title screen's start button.</summary>
+    static void Menu() {
+        TestScene.Boot();
+        TestScene.Tap("start");
+        TestScene.Run(0.5f);
+    }
 
     /// <summary>Opens the exit dialog with Back, lets it slide in and checks that it shows the given type.</summary>
     static void BackOpens(string type) {
@@ -62,7 +67,7 @@ public class MenuTests {
 
     [Fact]
     public void AGameOpensBehindTheLoadingPanelAndTheMenuKeepsItsScroll() {
-        TestScene.Open("menu");
+        Menu();
         Transform content = TestScene.Find("content").transform;
         content.localPosition = new Vector3(-2f, 0, 0);
         TestScene.Tap("button3");
@@ -73,7 +78,7 @@ public class MenuTests {
         TestScene.Run(1f);
         Assert.Equal("game3_1", Application.loadedLevelName);
         Assert.Equal("game3", Exchange.CanvasName);
-        Assert.Equal("", string.Join("\n", Engine.log.Where(l => l.Contains("error"))));
+        Assert.False(TestScene.Logged("error:"));
 
         BackOpens("fanhui");
         TestScene.Tap("buttonQuit");
@@ -84,7 +89,7 @@ public class MenuTests {
 
     [Fact]
     public void BackAsksFirstLeavesTheMenuForHomeAndAGameForTheMenuOrGoesOnPlaying() {
-        TestScene.Open("menu");
+        Menu();
         BackOpens("fanhui");
         TestScene.Tap("buttonQuit");
         TestScene.Run(0.5f);
@@ -93,12 +98,12 @@ public class MenuTests {
         Application.LoadLevel("game3_1");
         TestScene.Run(0.5f);
         BackOpens("fanhui");
-        Assert.False(TestScene.Find("Camera2d").activeSelf);
+        Assert.False(Object.FindObjectOfType<PanelControl2>().Camera2d.activeSelf);
         TestScene.Tap("buttonClose");
         TestScene.Run(0.5f);
         Assert.Null(Dialog());
         Assert.Equal("game3_1", Application.loadedLevelName);
-        Assert.True(TestScene.Find("Camera2d").activeSelf);
+        Assert.True(Object.FindObjectOfType<PanelControl2>().Camera2d.activeSelf);
         Assert.False(Locked);
         Assert.True(AD.IsCanShowRest);
         BackOpens("fanhui");
@@ -114,14 +119,15 @@ public class MenuTests {
     }
 
     [Fact]
-    public void TheRestReminderOpensOnAnyScreenAndItsOnlyButtonOrBackBringsTheGameBack() {
+    public void TheRestReminderOpensOnEveryScreenAndItsOnlyButtonOrBackBringsTheGameBack() {
+        TestScene.Boot();
+        Send("onChangeIdleTime", "2");
         foreach (string scene in new[] { "home", "menu", "game3_1" }) {
-            TestScene.Open(scene);
-            Send("onChangeIdleTime", "2");
+            Assert.Equal(scene, Application.loadedLevelName);
             Touch.Tap(new Vector3(10, 10, 0));
             TestScene.Run(2.5f);
             Assert.True(TestScene.Find("xiuxi").activeInHierarchy, scene);
-            Assert.False(TestScene.Find("buttonClose").activeSelf);
+            Assert.False(Dialog().transform.Find("buttonClose").gameObject.activeSelf);
             Assert.False(AD.IsCanShowRest);
             TestScene.ClearLog();
             if (scene == "menu") Back(); else TestScene.Tap("buttonQuit");
@@ -129,7 +135,8 @@ public class MenuTests {
             Assert.Null(Dialog());
             Assert.True(AD.IsCanShowRest, scene);
             Assert.True(TestScene.Logged("SDK showBanner(TOP)"), scene);
-            Assert.Equal(scene, Application.loadedLevelName);
+            if (scene != "game3_1") TestScene.Tap(scene == "home" ? "start" : "button3");
+            TestScene.Run(1.5f);
         }
     }
 
@@ -149,9 +156,18 @@ public class MenuTests {
         TestScene.Tap("buttonClose");
         TestScene.Run(0.5f);
         Assert.Null(Dialog("PanelPay"));
-        Assert.True(TestScene.Find("buttonPay").activeSelf);
+        Assert.True(Object.FindObjectOfType<PanelMenu>().buttonPay.activeSelf);
         Assert.True(TestScene.Logged("SDK showBanner(TOP)"));
         Assert.True(AD.IsCanShowRest);
+
+        Android.Activity.payAnswer = "1_1_6_qq_id";   // bought: the close reports it and the pay button goes
+        TestScene.Tap("buttonPay");
+        TestScene.Run(0.5f);
+        TestScene.Tap("buttonBuy");
+        TestScene.Run(0.1f);
+        TestScene.Tap("buttonClose");
+        TestScene.Run(0.5f);
+        Assert.False(Object.FindObjectOfType<PanelMenu>().buttonPay.activeSelf);
     }
 
     [Fact]
@@ -164,9 +180,12 @@ public class MenuTests {
         TestScene.Run(0.5f);
         Assert.Single(Object.FindObjectsOfType<PanelExit>());
         Assert.True(TestScene.Find("tuichu").activeInHierarchy);
+        TestScene.ClearLog();
         TestScene.Tap("buttonClose");
         Back();
         TestScene.Run(0.5f);
         Assert.Null(Dialog());
+        Assert.Equal(1, TestScene.Count("play buttonPress"));
+        Assert.Equal(1, TestScene.Count("SDK showBanner(TOP)"));
     }
 }

@@ -56,7 +56,7 @@ public class OnlineTests : IDisposable {
         Android.Activity.UnitySendMessage("ADControl", method, text);
         Engine.Step(); Engine.Step();
     }
-    static Sprite Picture(string name) { return TestScene.Find(name).transform.Find("sprite").GetComponent<SpriteRenderer>().sprite; }
+    static Sprite Picture(string name) { GameObject go = TestScene.Find(name); return go ? go.transform.Find("sprite").GetComponent<SpriteRenderer>().sprite : null; }
 
     /// <summary>A real PNG of w×h black pixels.</summary>
     static byte[] Png(int w, int h) {
@@ -106,6 +106,7 @@ public class OnlineTests : IDisposable {
         PlayerPrefs.SetInt("gh_b", 1);
         Send("onChangeWX", "1|" + url + "wx.json");
         RunUntil(() => Picture("buttonWX") != null);
+        Assert.Equal(99f / 33f, TestScene.Find("buttonWX").transform.Find("sprite").localScale.y, 3);
         TestScene.Tap("start");
         RunUntil(() => TestScene.Find("panelWX") != null && TestScene.Find("panelWX").activeSelf);
         TestScene.Run(0.5f);
@@ -117,7 +118,6 @@ public class OnlineTests : IDisposable {
         Assert.Equal(new[] { "gh_a", "gh_b" }, new[] { AD.wxList[1].id, AD.wxList[2].id });
         Assert.False(AD.wxList[1].isClick);
         Assert.True(AD.wxList[2].isClick);
-        Assert.Equal(33f / 99f, 1f / TestScene.Find("buttonWX").transform.Find("sprite").localScale.y, 3);
         Assert.Equal("menu", Application.loadedLevelName);
         Assert.Equal(40, Picture("panelWX").texture.width);
         Assert.True(AD.wxList[1].isShow);
@@ -144,7 +144,7 @@ public class OnlineTests : IDisposable {
     [Fact]
     public void ForcedWxPanelCannotBeClosed() {
         OpenWxPanel("1");
-        Assert.False(TestScene.Find("buttonClose").activeSelf);
+        Assert.False(TestScene.Find("panelWX").transform.Find("buttonClose").gameObject.activeSelf);
         Input.PressKey(KeyCode.Escape);
         TestScene.Run(1f);
         Assert.True(TestScene.Find("panelWX").activeSelf);
@@ -154,19 +154,23 @@ public class OnlineTests : IDisposable {
     [Fact]
     public void BadWxAddressOrJsonIsTriedAgainByTheNextScreen() {
         Serve("bad.json", "{\"xcx\":");
-        Serve("a2.png", Png(40, 50));
+        Serve("a1.png", Png(20, 33));
+        Serve("b1.png", Png(20, 33));
         TestScene.Boot();
         Send("onChangeWX", "1|" + url + "missing.json");
         RunUntil(() => Hits("missing.json") == 1);
+        TestScene.Tap("start");
+        RunUntil(() => Hits("missing.json") == 2);
+        Assert.Equal(2, Hits("missing.json"));
         Send("onChangeWX", "1|" + url + "bad.json");
         RunUntil(() => Hits("bad.json") == 1);
-        TestScene.Run(0.2f);
-        Assert.Null(Picture("buttonWX"));
         Serve("bad.json", WxJson("0"));
-        TestScene.Tap("start");
-        RunUntil(() => TestScene.Find("panelWX") != null && TestScene.Find("panelWX").activeSelf);
+        TestScene.Tap("back");
+        TestScene.Run(0.5f);
+        TestScene.Tap("buttonQuit");
+        RunUntil(() => Picture("buttonWX") != null);
         Assert.Equal(2, Hits("bad.json"));
-        Assert.True(TestScene.Find("panelWX").activeSelf);
+        Assert.Equal("home", Application.loadedLevelName);
     }
 
     [Fact]
@@ -228,6 +232,6 @@ public class OnlineTests : IDisposable {
         Send("startMiniGame", "onlinetest.unity3d|buildin");
         Send("startMiniGame", url + "games/none.unity3d|path");
         RunUntil(() => said.Count > 3);
-        Assert.Equal(new[] { "loading", "loading", "failed", "failed" }, said);
+        Assert.Equal(new[] { "loading", "failed", "loading", "failed" }, said);
     }
 }

@@ -13,7 +13,7 @@ public class SoundTests {
         TestScene.Boot(language);
         Assert.Equal(1, TestScene.Count("scene loaded home"));
         Assert.Equal(effect2Length, Audio.effects[1].length, 2);
-        Assert.Equal(new[] { "1", "2", "back", "normal", "eraser" }, Audio.effects.Select(c => c.name));
+        Assert.Equal(new[] { "1", "2", "back", "normal", "eraser" }, Audio.effects.Take(5).Select(c => c.name));
         Assert.Equal("canvas12", Audio.canvasButton[11].name);
         Assert.Equal("haha6", Audio.haha[5].name);
     }

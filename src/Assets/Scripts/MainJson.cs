@@ -163,7 +163,7 @@ public class MainJson
         }
         catch (System.Exception)
         {
-
+            state = State.FAIL;
         }
 
     }
