@@ -76,7 +76,7 @@ public static class Make {
     public static GameObject WXPanel(Transform parent) {
         GameObject p = Obj("panelWX", parent, 0, 0, -3);
         p.AddComponent<PanelAnimation>();
-        Tile(p, 4f);
+        Tile(p, 400f);
         p.AddComponent<PanelWX>();
         Button("buttonOpen", p.transform, 0, -2.4f, p, "onOpen", 2f, 0.8f);
         Button("buttonClose", p.transform, 2.4f, 2.4f, p, "onClose", 0.8f, 0.8f);

@@ -29,7 +29,9 @@ public static class Program {
             case "tap": Touch.Tap(Touch.Point(w[1])); return "";
             case "drag": Touch.Drag(w[1], w[2]); return "";
             case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); Engine.Step(); return "";
-            case "wait": Engine.Run(float.Parse(w[1], CultureInfo.InvariantCulture)); return "";
+            case "wait":   // in real time, so that downloads can arrive meanwhile
+                for (int i = (int)Math.Round(float.Parse(w[1], CultureInfo.InvariantCulture) * 60); i > 0; i--) { Engine.Step(); System.Threading.Thread.Sleep(16); }
+                return "";
             case "send":
                 Android.Activity.UnitySendMessage(w[1], w[2], w.Length > 3 ? string.Join(" ", w.Skip(3)) : "");
                 Engine.Step(); Engine.Step();

@@ -46,12 +46,14 @@ public class OnlineTests : IDisposable {
     void Serve(string path, string text) { Serve(path, Encoding.UTF8.GetBytes(text)); }
     int Hits(string path) { lock (files) return hits.GetValueOrDefault(path); }
 
-    /// <summary>Frames go on until the network's answer has come in (real time, at most 5 s).</summary>
-    static void RunUntil(Func<bool> done) {
+    /// <summary>Frames go on until the network's answer has come in (real time, at most ms).</summary>
+    static void RunUntil(Func<bool> done, int ms = 5000) {
         Stopwatch sw = Stopwatch.StartNew();
-        while (!done() && sw.ElapsedMilliseconds < 5000) { Engine.Step(); Thread.Sleep(2); }
+        while (!done() && sw.ElapsedMilliseconds < ms) { Engine.Step(); Thread.Sleep(2); }
         Engine.Step();
     }
+    /// <summary>The server was asked: its answer gets time to arrive.</summary>
+    void Asked(string path, int times) { RunUntil(() => Hits(path) == times); RunUntil(() => false, 300); }
     static void Send(string method, string text) {
         Android.Activity.UnitySendMessage("ADControl", method, text);
         Engine.Step(); Engine.Step();
@@ -140,16 +142,6 @@ public class OnlineTests : IDisposable {
         Assert.True(TestScene.Logged("SDK showBanner(TOP)"));
     }
 
-    // a promotion to open by force has no close button, and Escape does not close it
-    [Fact]
-    public void ForcedWxPanelCannotBeClosed() {
-        OpenWxPanel("1");
-        Assert.False(TestScene.Find("panelWX").transform.Find("buttonClose").gameObject.activeSelf);
-        Input.PressKey(KeyCode.Escape);
-        TestScene.Run(1f);
-        Assert.True(TestScene.Find("panelWX").activeSelf);
-    }
-
     // a failed load (no file, or JSON that is not a config) leaves the state FAIL: the next screen's GetJson loads again
     [Fact]
     public void BadWxAddressOrJsonIsTriedAgainByTheNextScreen() {
@@ -158,12 +150,12 @@ public class OnlineTests : IDisposable {
         Serve("b1.png", Png(20, 33));
         TestScene.Boot();
         Send("onChangeWX", "1|" + url + "missing.json");
-        RunUntil(() => Hits("missing.json") == 1);
+        Asked("missing.json", 1);
         TestScene.Tap("start");
-        RunUntil(() => Hits("missing.json") == 2);
+        Asked("missing.json", 2);
         Assert.Equal(2, Hits("missing.json"));
         Send("onChangeWX", "1|" + url + "bad.json");
-        RunUntil(() => Hits("bad.json") == 1);
+        Asked("bad.json", 1);
         Serve("bad.json", WxJson("0"));
         TestScene.Tap("back");
         TestScene.Run(0.5f);

@@ -75,7 +75,7 @@ namespace UnityEngine
         public Sprite sprite;
         public Color color = Color.white;
         protected internal override string dumpInfo() {
-            string s = sprite ? "sprite=" + sprite.name + (color != Color.white ? " color=" + color : "") : null;
+            string s = sprite ? "sprite=" + (sprite.name != "" || !sprite.texture ? sprite.name : sprite.texture.width + "x" + sprite.texture.height) + (color != Color.white ? " color=" + color : "") : null;
             return enabled ? s : (s + " hidden").Trim();
         }
     }
