@@ -33,7 +33,6 @@ namespace UnityEngine
         static Application() { Engine.onReset += () => { isQuit = false; }; }
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.ChineseSimplified;
-        public static string dataPath => AppContext.BaseDirectory + "Assets";
         public static string streamingAssetsPath => AppContext.BaseDirectory + "Assets/StreamingAssets";
         public static string persistentDataPath {
             get => _persistent;
@@ -81,16 +80,12 @@ namespace UnityEngine
         public static void SetInt(string key, int value) { remove(key); data.ints[key] = value; write(); }
         public static void SetFloat(string key, float value) { remove(key); data.floats[key] = value; write(); }
         public static void SetString(string key, string value) { remove(key); data.strings[key] = value; write(); }
-        public static bool HasKey(string key) => data.ints.ContainsKey(key) || data.floats.ContainsKey(key) || data.strings.ContainsKey(key);
-        public static void DeleteKey(string key) { remove(key); write(); }
         public static void DeleteAll() { store = new Store(); write(); }
-        public static void Save() { write(); }
     }
 
     public static class Debug
     {
         public static void Log(object message) { Engine.Log("log: " + message); }
-        public static void LogWarning(object message) { Engine.Log("warning: " + message); }
         public static void LogError(object message) { Engine.Log("error: " + message); }
     }
 

@@ -14,15 +14,14 @@ namespace UnityEngine
 {
     public static class Resources
     {
-        static readonly Dictionary<string, Object> registry = new Dictionary<string, Object>(), cache = new Dictionary<string, Object>();
+        static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
         static Resources() { Engine.onReset += cache.Clear; }
 
         /// <summary>Host side: what Load(path) gives when the art is missing.</summary>
-        public static void Register(string path, Object asset) { registry[path] = asset; }
 
         public static Object Load(string path) {
             Object o;
-            if (registry.TryGetValue(path, out o) || cache.TryGetValue(path, out o)) return o;
+            if (cache.TryGetValue(path, out o)) return o;
             string file = AppContext.BaseDirectory + "Assets/Resources/" + path;
             foreach (string ext in new[] { ".wav", ".png", ".jpg" })
                 if (File.Exists(file + ext)) { o = AssetBundle.makeAsset(Path.GetFileName(path), ext, File.ReadAllBytes(file + ext)); break; }
@@ -67,7 +66,6 @@ namespace UnityEngine
         static bool isScene(string path) { return path.EndsWith(".unity", StringComparison.OrdinalIgnoreCase); }
         public bool isStreamedSceneAssetBundle => entries.Keys.Any(isScene);
         public string[] GetAllScenePaths() { return entries.Keys.Where(isScene).ToArray(); }
-        public string[] GetAllAssetNames() { return entries.Keys.Where(k => !isScene(k)).ToArray(); }
 
         /// <summary>The entry whose path, file name, or file name without extension (in any folder) is name.</summary>
         public Object LoadAsset(string name) {

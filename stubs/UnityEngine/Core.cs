@@ -86,7 +86,6 @@ namespace UnityEngine {
                 return true;
             }
         }
-        public bool isStatic { get; set; }
 
         public void SetActive(bool value) {
             if (active == value) return;
@@ -149,8 +148,6 @@ namespace UnityEngine {
             return Engine.allObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
         public static GameObject FindGameObjectWithTag(string tag) { return Engine.allObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.allObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
     }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
@@ -184,7 +181,6 @@ namespace UnityEngine {
                 if (awoken && gameObject.activeInHierarchy) Engine.call(this, value ? "OnEnable" : "OnDisable");
             }
         }
-        public bool isActiveAndEnabled { get { return _enabled && gameObject && gameObject.activeInHierarchy; } }
         internal bool awoken, started;
     }
 
@@ -213,7 +209,6 @@ namespace UnityEngine {
     public class MonoBehaviour : Behaviour {
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal readonly List<KeyValuePair<string, float[]>> invokes = new List<KeyValuePair<string, float[]>>();
-        public bool useGUILayout;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return start(routine, null); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -237,16 +232,13 @@ namespace UnityEngine {
         public void StopCoroutine(string methodName) { foreach (Coroutine c in coroutines) if (c.name == methodName) c.done = true; }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
         public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in coroutines) if (c.stack.Contains(routine)) c.done = true; }
-        public void StopAllCoroutines() { foreach (Coroutine c in coroutines) c.done = true; }
 
         public void Invoke(string methodName, float time) { invokes.Add(new KeyValuePair<string, float[]>(methodName, new[] { Time.time + time, -1f })); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { invokes.Add(new KeyValuePair<string, float[]>(methodName, new[] { Time.time + time, repeatRate })); }
         public void CancelInvoke() { invokes.Clear(); }
         public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.Key == methodName); }
         public bool IsInvoking(string methodName) { return invokes.Any(i => i.Key == methodName); }
         public bool IsInvoking() { return invokes.Count > 0; }
 
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class Transform : Component, IEnumerable {
@@ -265,8 +257,6 @@ namespace UnityEngine {
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
-        public int GetSiblingIndex() { return _parent == null ? 0 : _parent.children.IndexOf(this); }
-        public void SetAsLastSibling() { if (_parent != null) { _parent.children.Remove(this); _parent.children.Add(this); } }
 
         public Vector3 lossyScale {
             get { Vector3 s = _ls; for (Transform p = _parent; p != null; p = p._parent) s = Vector3.Scale(s, p._ls); return s; }
@@ -286,7 +276,6 @@ namespace UnityEngine {
             Vector3 v = Quaternion.Inverse(rotation) * (p - position), s = lossyScale;
             return new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
         }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
         public Vector3 up { get { return rotation * Vector3.up; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
@@ -319,39 +308,28 @@ namespace UnityEngine {
             return t;
         }
         public Transform FindChild(string n) { return Find(n); }
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t._parent) if (t == p) return true; return false; }
 
         public void Translate(Vector3 v) { localPosition += rotation * v; }
         public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
         public void Rotate(Vector3 e) { _lr = _lr * Quaternion.Euler(e); }
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-        public void LookAt(Transform t) { }
     }
 
     public static class Time {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; } = 1f / 60f;
-        public static float unscaledDeltaTime { get { return deltaTime; } }
-        public static float realtimeSinceStartup { get { return time; } }
-        public static float timeSinceLevelLoad { get { return time - Engine.levelLoadTime; } }
         public static int frameCount { get; internal set; }
-        public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
     }
 
     public static class Input {
-        static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysHeld = new HashSet<KeyCode>();
-        static bool down, up, held, downNext, upNext;
+        static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
+        static bool down, up, downNext, upNext;
         static readonly HashSet<KeyCode> keysNext = new HashSet<KeyCode>();
         public static Vector3 mousePosition { get; private set; }
         public static bool GetMouseButtonDown(int b) { return b == 0 && down; }
         public static bool GetMouseButtonUp(int b) { return b == 0 && up; }
-        public static bool GetMouseButton(int b) { return b == 0 && held; }
         public static bool GetKeyDown(KeyCode k) { return keysDown.Contains(k); }
-        public static bool GetKey(KeyCode k) { return keysDown.Contains(k) || keysHeld.Contains(k); }
-        public static bool GetKeyUp(KeyCode k) { return false; }
-        public static int touchCount { get { return held || down ? 1 : 0; } }
-        public static bool anyKeyDown { get { return keysDown.Count > 0 || down; } }
 
         // host side: what the next frame sees
         public static void SetMousePosition(Vector3 p) { mousePosition = p; }
@@ -360,11 +338,10 @@ namespace UnityEngine {
         public static void PressKey(KeyCode k) { keysNext.Add(k); }
         internal static void beginFrame() {
             down = downNext; up = upNext; downNext = upNext = false;
-            if (down) held = true;
             keysDown.Clear(); keysDown.UnionWith(keysNext); keysNext.Clear();
         }
-        internal static void endFrame() { if (up) held = false; down = up = false; keysDown.Clear(); }
-        internal static void reset() { down = up = held = downNext = upNext = false; keysDown.Clear(); keysNext.Clear(); keysHeld.Clear(); mousePosition = Vector3.zero; }
+        internal static void endFrame() { down = up = false; keysDown.Clear(); }
+        internal static void reset() { down = up = downNext = upNext = false; keysDown.Clear(); keysNext.Clear(); mousePosition = Vector3.zero; }
     }
 
     /// <summary>The stand-in's own driver: the host steps it frame by frame.</summary>
@@ -377,7 +354,6 @@ namespace UnityEngine {
         static string pendingLevel;
         internal static int prefabDepth;
         static int building;
-        internal static float levelLoadTime;
 
         public static readonly List<string> log = new List<string>();
         public static bool echo;
@@ -405,7 +381,7 @@ namespace UnityEngine {
             lock (posted) posted.Clear();
             lock (log) log.Clear();
             pendingLevel = null; loadedLevel = ""; building = 0;
-            Time.time = 0; Time.frameCount = 0; levelLoadTime = 0;
+            Time.time = 0; Time.frameCount = 0;
             Input.reset();
             onReset?.Invoke();
         }
@@ -455,7 +431,6 @@ namespace UnityEngine {
             foreach (GameObject go in roots.ToArray()) if (!go.dontDestroy) destroyNow(go);
             destroyQueue.RemoveAll(d => !d.Value);
             loadedLevel = name;
-            levelLoadTime = Time.time;
             Log("scene loaded " + name);
             Build(build);
         }
@@ -724,6 +699,5 @@ namespace UnityEngine {
 
     public class AsyncOperation : YieldInstruction {
         public bool isDone { get; internal set; } = true;
-        public float progress { get { return isDone ? 1f : 0f; } }
     }
 }

@@ -89,23 +89,16 @@ namespace UnityEngine
 
     public class PolygonCollider2D : Collider2D
     {
-        List<Vector2[]> paths = new List<Vector2[]> { new Vector2[0] };
-        public Vector2[] points { get { return paths[0]; } set { paths[0] = value ?? new Vector2[0]; } }
-        public int pathCount {
-            get { return paths.Count; }
-            set { while (paths.Count < value) paths.Add(new Vector2[0]); if (value >= 1 && value < paths.Count) paths.RemoveRange(value, paths.Count - value); }
-        }
-        public Vector2[] GetPath(int index) { return paths[index]; }
-        public void SetPath(int index, Vector2[] path) { if (index >= pathCount) pathCount = index + 1; paths[index] = path ?? new Vector2[0]; }
-        protected internal override void onCloned(Object original) { paths = paths.Select(p => (Vector2[])p.Clone()).ToList(); }
+        public Vector2[] points = new Vector2[0];
+        protected internal override void onCloned(Object original) { points = (Vector2[])points.Clone(); }
 
-        // even-odd rule over every path (a path inside another is a hole)
+        // even-odd rule
         internal override bool containsLocal(Vector2 p) {
             bool inside = false;
-            foreach (Vector2[] pts in paths)
-                for (int i = 0, j = pts.Length - 1; i < pts.Length; j = i++)
-                    if ((pts[i].y > p.y) != (pts[j].y > p.y) && p.x < (pts[j].x - pts[i].x) * (p.y - pts[i].y) / (pts[j].y - pts[i].y) + pts[i].x)
-                        inside = !inside;
+            Vector2[] pts = points;
+            for (int i = 0, j = pts.Length - 1; i < pts.Length; j = i++)
+                if ((pts[i].y > p.y) != (pts[j].y > p.y) && p.x < (pts[j].x - pts[i].x) * (p.y - pts[i].y) / (pts[j].y - pts[i].y) + pts[i].x)
+                    inside = !inside;
             return inside;
         }
     }
@@ -132,10 +125,6 @@ namespace UnityEngine
         public RigidbodyType2D bodyType {
             get { return _bodyType; }
             set { _bodyType = value; if (value == RigidbodyType2D.Static) { velocity = Vector2.zero; angularVelocity = 0; } }
-        }
-        public bool isKinematic {
-            get { return _bodyType == RigidbodyType2D.Kinematic; }
-            set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
         }
 
         // a Force acts for one fixed step (0.02 s), an Impulse at once; only dynamic bodies feel forces

@@ -64,7 +64,6 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         protected internal override string dumpInfo() { return enabled ? null : "hidden"; }
     }
 

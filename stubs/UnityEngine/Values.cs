@@ -13,11 +13,8 @@ namespace UnityEngine
         public static Color black => new Color(0, 0, 0);
         public static Color red => new Color(1, 0, 0);
         public static Color green => new Color(0, 1, 0);
-        public static Color blue => new Color(0, 0, 1);
         public static Color cyan => new Color(0, 1, 1);
         public static Color yellow => new Color(1, 0.92156863f, 0.015686275f);
-        public static Color gray => new Color(0.5f, 0.5f, 0.5f);
-        public static Color clear => new Color(0, 0, 0, 0);
         public static Color Lerp(Color x, Color y, float t) {
             t = t < 0 ? 0 : t > 1 ? 1 : t;
             return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
@@ -49,7 +46,6 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = new System.Random();
-        public static void InitState(int seed) { rng = new System.Random(seed); }
         public static float value => (float)rng.NextDouble();
         // max is exclusive for ints, as in Unity; a max not above min gives min
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
@@ -64,12 +60,6 @@ namespace UnityEngine
         public static implicit operator int(LayerMask m) => m.mask;
         public static implicit operator LayerMask(int v) => new LayerMask { mask = v };
         public static int NameToLayer(string name) => name == null ? -1 : System.Array.IndexOf(names, name);
-        public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] ?? "" : "";
-        public static int GetMask(params string[] layerNames) {
-            int m = 0;
-            foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-            return m;
-        }
     }
 
     public enum KeyCode

@@ -25,7 +25,6 @@ public class tk2dSpriteAnimator : MonoBehaviour {
     bool playing, paused;
 
     public tk2dSpriteAnimationClip DefaultClip { get { return defaultClipId < clips.Count ? clips[defaultClipId] : null; } }
-    public tk2dSpriteAnimationClip CurrentClip { get { return current; } }
     public int CurrentFrame { get { return frame; } }
     public bool Playing { get { return playing; } }
     public bool Paused { get { return paused; } }

@@ -13,7 +13,6 @@ public class tk2dUIItem : MonoBehaviour {
     public event Action OnDown, OnUp, OnClick;
     public event Action<tk2dUIItem> OnDownUIItem, OnReleaseUIItem, OnClickUIItem;
     bool isPressed;
-    public bool IsPressed { get { return isPressed; } }
 
     void Awake() { tk2dUITouch.hook(); }
 
