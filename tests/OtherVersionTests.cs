@@ -10,13 +10,12 @@ using Xunit;
 public class OtherVersionTests {
     // ---- the scenes ----
 
-    /// <summary>Boots, lets the menu's greeting (voice 1, 6 s) end, gives the audio object the other version's voices 1..11,
+    /// <summary>Boots, lets the menu's greeting (voice 1, 6 s) end,
     /// registers the scenes the screen leads to (empty), and loads it.</summary>
     static void Open(string name, Action build, params string[] leadsTo) {
         TestScene.Boot();
         TestScene.Run(6f);
         Exchange.isShowProductIcon = true;
-        GameObject.FindGameObjectWithTag("audio").GetComponent<ItselfAudio>().effects = Make.Clips("effect", 11, 2f);
         foreach (string s in leadsTo) Engine.RegisterScene(s, () => { });
         Engine.RegisterScene(name, build);
         Reload(name);
@@ -144,7 +143,7 @@ public class OtherVersionTests {
     public void HomeOfTheOtherVersionPlaysItsSceneryAndLeadsToTheInstruments() {
         Open("home", Home);
         Assert.True(TestScene.Logged("SDK showTableScreen(home)"));
-        Assert.True(TestScene.Logged("play effect1 on audio"));
+        Assert.True(TestScene.Logged("play 1 on audio"));
         Assert.True(GameObject.FindGameObjectWithTag("audio").GetComponent<ItselfAudio>().m_AudioBG.isPlaying);
         Assert.True(Get<tk2dSpriteAnimator>("role1").Playing && Get<tk2dSpriteAnimator>("role3").Playing);
         Assert.Equal(tk2dSpriteAnimationClip.WrapMode.Loop, Get<tk2dSpriteAnimator>("role1").DefaultClip.wrapMode);
@@ -194,7 +193,7 @@ public class OtherVersionTests {
         TestScene.Tap("product");
         Assert.True(TestScene.Logged("SDK showIconAD()"));
 
-        foreach (string[] go in new[] { new[] { "piano", "pianoFree", "effect4", "scenePiano" }, new[] { "muqin", "muQinFree", "effect3", "sceneMuqin" }, new[] { "drum", "gu", "effect2", "sceneGu" } }) {
+        foreach (string[] go in new[] { new[] { "piano", "pianoFree", "normal", "scenePiano" }, new[] { "muqin", "muQinFree", "back", "sceneMuqin" }, new[] { "drum", "gu", "2", "sceneGu" } }) {
             Open("home", Home, go[1]);
             TestScene.Tap(go[0]);
             Assert.True(TestScene.Logged("play " + go[2] + " on audio") && TestScene.Logged("play " + go[3] + " on audio"));
