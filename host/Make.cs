@@ -20,7 +20,7 @@ public static class Make {
         for (int i = 0; i < count; i++) a[i] = Clip(prefix + (i + 1), seconds);
         return a;
     }
-    /// <summary>Gives every empty clip array of a component placeholders named after the field.</summary>
+    /// <summary>Gives every empty clip and clip array of a component placeholders named after the field.</summary>
     public static void FillClipArrays(Component c, int count = 8, float seconds = 1f) {
         foreach (FieldInfo f in c.GetType().GetFields())
             if (f.FieldType == typeof(AudioClip[]) && f.GetValue(c) == null) f.SetValue(c, Clips(f.Name, count, seconds));

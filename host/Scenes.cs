@@ -61,8 +61,6 @@ public static class Builders {
         ia.m_AudioPaint.clip = Make.Clip("paint", 1f);
         ia.m_AudioPaint.playOnAwake = false;
         ia.GamingSource = audio.AddComponent<AudioSource>();
-        foreach (FieldInfo f in typeof(ItselfAudio).GetFields())
-            if (f.FieldType == typeof(AudioClip) && f.GetValue(ia) == null) f.SetValue(ia, Make.Clip(f.Name, 1f));
         ia.effects = Make.Clips("effect", 11, 2f);
         ia.canvasButton = Make.Clips("canvas", 12, 1f);
         ia.haha = Make.Clips("haha", 6, 1.5f);
