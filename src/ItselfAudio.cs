@@ -440,6 +440,7 @@ public class ItselfAudio : MonoBehaviour {
     }
 
     void goScene() {
+        LockScreen.getInstance().unlockAll();
         if (Exchange.home != null) {
             Exchange.home.SendMessage("onGoScene");
         }

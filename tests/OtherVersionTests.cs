@@ -72,6 +72,7 @@ public class OtherVersionTests {
         Make.Button("bush3", r, -5, -1, root, "onTree3");
         Make.Button("bush4", r, -3, -1, root, "onTree4");
         h.role1 = Anim(Make.Sprite("role1", r, 0, 1.5f), "normal");
+        h.role1.GetComponent<tk2dSpriteAnimator>().DefaultClip.wrapMode = tk2dSpriteAnimationClip.WrapMode.Once;   // Start makes it loop
         h.role2 = Anim(Make.Button("role2", r, 2, 1.5f, root, "onRole2"), "normal", "smile");
         h.role3 = Anim(Make.Button("role3", r, 4, 1.5f, root, "onRole3"), "normal", "smile");
         h.yinfus = new[] { Pad("yinfu1", r, 3, 3), Pad("yinfu2", r, 5, 3) };
@@ -193,8 +194,11 @@ public class OtherVersionTests {
         TestScene.Tap("product");
         Assert.True(TestScene.Logged("SDK showIconAD()"));
 
-        foreach (string[] go in new[] { new[] { "piano", "pianoFree", "normal", "scenePiano" }, new[] { "muqin", "muQinFree", "back", "sceneMuqin" }, new[] { "drum", "gu", "2", "sceneGu" } }) {
-            Open("home", Home, go[1]);
+        // piano and drum go on into their real scenes, unlocked: the first key of song 1 and the first drum answer a tap
+        foreach (string[] go in new[] { new[] { "piano", "pianoFree", "normal", "scenePiano", "bg", "play 1 on PanelPianoFree" }, new[] { "muqin", "muQinFree", "back", "sceneMuqin" }, new[] { "drum", "gu", "2", "sceneGu", "1", "play gu1 on audio" } }) {
+            Open("home", Home, "muQinFree");
+            Engine.RegisterScene("pianoFree", PianoFree);
+            Engine.RegisterScene("gu", Gu);
             TestScene.Tap(go[0]);
             Assert.True(TestScene.Logged("play " + go[2] + " on audio") && TestScene.Logged("play " + go[3] + " on audio"));
             Assert.True(Locked());
@@ -203,6 +207,11 @@ public class OtherVersionTests {
             TestScene.Run(0.3f);
             Assert.True(TestScene.Logged("scene loaded " + go[1]));
             Assert.Null(Exchange.home);
+            Assert.False(Locked());
+            if (go.Length == 4) continue;
+            TestScene.Run(0.5f);
+            TestScene.Tap(go[4]);
+            Assert.True(TestScene.Logged(go[5]));
         }
     }
 
