@@ -60,7 +60,10 @@ public static class Make {
         return Dialog<PanelExit>("PanelExit", new[] { "tuichu", "fanhui", "xiuxi" }, "buttonClose", "onClose", "buttonQuit", "onQuit");
     }
     public static GameObject PayPrefab() {
-        return Dialog<PanelPay>("PanelPay", new[] { "price", "qq", "userID" }, "buttonClose", "onClose", "buttonBuy", "onBuy");
+        GameObject p = Dialog<PanelPay>("PanelPay", new string[0], "buttonClose", "onClose", "buttonBuy", "onBuy");
+        string[] texts = { "price", "qq", "userID" };
+        for (int i = 0; i < texts.Length; i++) Obj(texts[i], p.transform, 0, 1.6f - 0.8f * i).AddComponent<tk2dTextMesh>();
+        return p;
     }
     public static GameObject LoadingPrefab() {
         GameObject p = Dialog<PanelLoading>("PanelLoading", new string[0]);

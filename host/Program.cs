@@ -10,7 +10,9 @@ using UnityEngine;
 public static class Program {
     public static int Main(string[] args) {
         Engine.echo = true;
-        Builders.Start(Path.Combine(Path.GetTempPath(), "kidsmusic-data"), SystemLanguage.ChineseSimplified);
+        // the phone's language: a SystemLanguage name as the first argument, Chinese when none is given
+        SystemLanguage language = args.Length > 0 ? (SystemLanguage)Enum.Parse(typeof(SystemLanguage), args[0], true) : SystemLanguage.ChineseSimplified;
+        Builders.Start(Path.Combine(Path.GetTempPath(), "kidsmusic-data"), language);
         string line;
         while (!Application.isQuit && (line = Console.ReadLine()) != null) {
             line = line.Trim();

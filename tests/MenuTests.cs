@@ -1,4 +1,5 @@
 // Menus and dialogs (issue 4): start, quit, pick a game, back, the rest reminder, pay, and the lock while a dialog slides.
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -147,9 +148,7 @@ public class MenuTests {
         Send("onChangeHomeButton", "{\"leftbottom\":\"0\",\"righttop2\":\"1\"}");
         TestScene.Tap("buttonPay");
         TestScene.Run(0.5f);
-        Assert.NotNull(TestScene.Find("price 6"));
-        Assert.NotNull(TestScene.Find("QQ qq"));
-        Assert.NotNull(TestScene.Find("ID id"));
+        Assert.Equal(new[] { "price 6", "QQ qq", "ID id" }, new[] { "price", "qq", "userID" }.Select(n => TestScene.Find(n).GetComponent<tk2dTextMesh>().text));
         TestScene.Tap("buttonBuy");
         Assert.True(TestScene.Logged("SDK pay(homeButton)"));
         TestScene.ClearLog();

@@ -209,7 +209,7 @@ public class OnlineTests : IDisposable {
         Assert.Equal(new[] { "loading", "success" }, said);
         Assert.Equal(new[] { "Assets/MiniGames/race.unity" }, AD.currentMiniGameAB.GetAllScenePaths());
         Assert.Equal("home", PlayerPrefs.GetString("homeName"));
-        Assert.True(TestScene.Logged("Level 'race'"));
+        Assert.True(TestScene.Logged("scene loaded race"));
 
         try {
             File.WriteAllBytes(buildin, Bundle("onlinetest"));
@@ -217,7 +217,7 @@ public class OnlineTests : IDisposable {
             TestScene.Run(0.1f);
             Assert.Equal(new[] { "loading", "success", "loading", "success" }, said);
             Assert.True(AD.currentMiniGameAB.isStreamedSceneAssetBundle);
-            Assert.True(TestScene.Logged("Level 'onlinetest'"));
+            Assert.True(TestScene.Logged("scene loaded onlinetest"));
         } finally { File.Delete(buildin); }
 
         said.Clear();

@@ -2,7 +2,7 @@ using UnityEngine;
 
 // The pay dialog, a prefab that the screens instantiate.
 // Root: PanelAnimation, PanelPay. Children:
-//   "price", "qq", "userID": renamed to the text they show (ADControl PayValue, PayQQ, PayUserID).
+//   "price", "qq", "userID": tk2dTextMesh showing ADControl PayValue, PayQQ, PayUserID.
 //   "buttonBuy": tk2dUIItem sending "onBuy" to the root (asks the SDK to pay).
 //   "buttonClose": tk2dUIItem sending "onClose" to the root.
 public class PanelPay : MonoBehaviour {
@@ -16,9 +16,9 @@ public class PanelPay : MonoBehaviour {
 	public void initDelegate(string type, string str, panelClose cb){
 		this.type = type;
 		callBack = cb;
-		transform.Find("price").gameObject.name = "price " + ADControl.getInstance().PayValue;
-		transform.Find("qq").gameObject.name = "QQ " + ADControl.getInstance().PayQQ;
-		transform.Find("userID").gameObject.name = "ID " + ADControl.getInstance().PayUserID;
+		transform.Find("price").GetComponent<tk2dTextMesh>().text = "price " + ADControl.getInstance().PayValue;
+		transform.Find("qq").GetComponent<tk2dTextMesh>().text = "QQ " + ADControl.getInstance().PayQQ;
+		transform.Find("userID").GetComponent<tk2dTextMesh>().text = "ID " + ADControl.getInstance().PayUserID;
 	}
 
 	void panelAnimationOver(){

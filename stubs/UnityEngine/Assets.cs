@@ -37,6 +37,8 @@ namespace UnityEngine
         readonly Dictionary<string, byte[]> entries = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
         readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
         bool unloaded;
+        static readonly List<AssetBundle> live = new List<AssetBundle>();
+        static AssetBundle() { Engine.onReset += live.Clear; }
         AssetBundle() { }
 
         internal static Object makeAsset(string name, string ext, byte[] bytes) {
@@ -55,6 +57,7 @@ namespace UnityEngine
                         if (e.Name.Length == 0) continue;
                         using (Stream s = e.Open()) { MemoryStream m = new MemoryStream(); s.CopyTo(m); b.entries[e.FullName] = m.ToArray(); }
                     }
+                    live.Add(b);
                     return b;
                 }
             } catch (Exception) {
@@ -66,6 +69,10 @@ namespace UnityEngine
         static bool isScene(string path) { return path.EndsWith(".unity", StringComparison.OrdinalIgnoreCase); }
         public bool isStreamedSceneAssetBundle => entries.Keys.Any(isScene);
         public string[] GetAllScenePaths() { return entries.Keys.Where(isScene).ToArray(); }
+        /// <summary>Whether a loaded bundle holds a scene of that name (its file name), which LoadLevel can then load.</summary>
+        internal static bool holdsScene(string name) {
+            return live.Any(b => b.GetAllScenePaths().Any(p => Path.GetFileNameWithoutExtension(p) == name));
+        }
 
         /// <summary>The entry whose path, file name, or file name without extension (in any folder) is name.</summary>
         public Object LoadAsset(string name) {
@@ -87,6 +94,7 @@ namespace UnityEngine
 
         public void Unload(bool unloadAllLoadedObjects) {
             unloaded = true;
+            live.Remove(this);
             if (unloadAllLoadedObjects) foreach (Object o in loaded.Values) DestroyImmediate(o);
             loaded.Clear();
         }

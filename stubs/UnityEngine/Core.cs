@@ -427,7 +427,8 @@ namespace UnityEngine {
 
         static void load(string name) {
             Action build;
-            if (!scenes.TryGetValue(name, out build)) { Debug.LogError("Level '" + name + "' couldn't be loaded because it has not been added to the build settings."); return; }
+            if (!scenes.TryGetValue(name, out build) && AssetBundle.holdsScene(name)) build = () => { };   // a bundle's scene: its content is not here
+            if (build == null) { Debug.LogError("Level '" + name + "' couldn't be loaded because it has not been added to the build settings."); return; }
             foreach (GameObject go in roots.ToArray()) if (!go.dontDestroy) destroyNow(go);
             destroyQueue.RemoveAll(d => !d.Value);
             loadedLevel = name;
