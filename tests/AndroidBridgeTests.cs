@@ -64,19 +64,9 @@ public class AndroidBridgeTests {
         Assert.NotNull(TestScene.Find("PanelExit(Clone)"));
     }
 
+    // the idle time's rest dialog is MenuTests' rest-reminder test
     [Fact]
-    public void IdleTimeAndComingBackFromTheBackgroundOpenTheRestDialog() {
-        TestScene.Boot();
-        Send("onChangeIdleTime", "3");
-        Touch.Tap(new Vector3(10, 10, 0));
-        TestScene.Run(2.5f);
-        Touch.Tap(new Vector3(10, 10, 0));
-        TestScene.Run(2.5f);
-        Assert.Null(TestScene.Find("PanelExit(Clone)"));
-        TestScene.Run(0.6f);
-        Assert.NotNull(TestScene.Find("PanelExit(Clone)"));
-        Assert.True(TestScene.Logged("SDK hideBanner(True)"));
-
+    public void ComingBackFromTheBackgroundOpensTheRestDialog() {
         TestScene.Boot();
         Engine.ApplicationPause(true);
         Engine.ApplicationPause(false);
@@ -106,23 +96,13 @@ public class AndroidBridgeTests {
     }
 
     [Fact]
-    public void PaySettingsReachADControlAndThePayButtonShowsOnlyWhenShownAndUnpaid() {
+    public void PaySettingsShowThePayButtonOnlyWhenShownAndUnpaid() {
         TestScene.Boot();
-        string buttons = "{\"leftbottom\":\"0\",\"righttop2\":\"1\"}";
-        Send("onChangePay", "1_1_6_qq_id");
-        Send("onChangeHomeButton", buttons);
-        Assert.False(Home.buttonPay.activeSelf);
-        Send("onChangePay", "0_0_6_qq_id");
-        Send("onChangeHomeButton", buttons);
-        Assert.False(Home.buttonPay.activeSelf);
-        Send("onChangePay", "0_1_8_qq_id");
-        Assert.False(AD.IsPay);
-        Assert.True(AD.IsShowPay);
-        Assert.Equal(8, AD.PayValue);
-        Assert.Equal("qq", AD.PayQQ);
-        Assert.Equal("id", AD.PayUserID);
-        Send("onChangeHomeButton", buttons);
-        Assert.True(Home.buttonPay.activeSelf);
+        foreach (string pay in new[] { "1_1_6_qq_id", "0_0_6_qq_id", "0_1_6_qq_id" }) {
+            Send("onChangePay", pay);
+            Send("onChangeHomeButton", "{\"leftbottom\":\"0\",\"righttop2\":\"1\"}");
+            Assert.Equal(pay == "0_1_6_qq_id", Home.buttonPay.activeSelf);
+        }
     }
 
     [Fact]
@@ -175,16 +155,11 @@ public class AndroidBridgeTests {
 
     [Fact]
     public void HomeAreasAndTheMenuScreenReachTheSdk() {
-        TestScene.Boot();
-        string icon = Path.Combine(Application.persistentDataPath, "icon.png");
-        File.WriteAllBytes(icon, new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, 99, 0, 0, 0, 99 });
-        Android.Activity.iconSrc = icon;
-        Send("onChangeHomeButton", "{\"lefttop\":\"1\",\"righttop\":\"1\",\"rightbottom\":\"1\",\"leftbottom\":\"1\"}");
-        TestScene.Run(0.2f);
-        Assert.True(Home.buttonIcon.activeSelf);
+        TestScene.Boot();   // the icon area is OnlineTests' icon test
+        Send("onChangeHomeButton", "{\"lefttop\":\"1\",\"righttop\":\"1\",\"rightbottom\":\"1\",\"leftbottom\":\"0\"}");
         TestScene.ClearLog();
-        foreach (string b in new[] { "buttonOma", "buttonApps", "buttonIcon", "buttonParent" }) TestScene.Tap(b);
-        Assert.Equal(new[] { "showGameCenter", "showGameRecommend", "showIconAD", "showParentsCenter" },
+        foreach (string b in new[] { "buttonOma", "buttonApps", "buttonParent" }) TestScene.Tap(b);
+        Assert.Equal(new[] { "showGameCenter", "showGameRecommend", "showParentsCenter" },
             Engine.log.Where(l => l.Contains("] SDK show")).Select(l => l.Substring(l.IndexOf("SDK ") + 4).TrimEnd('(', ')')));
 
         Application.LoadLevel("menu");

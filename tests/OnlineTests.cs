@@ -195,6 +195,8 @@ public class OnlineTests : IDisposable {
         Assert.True(TestScene.Find("buttonIcon").activeSelf);
         Assert.Equal(50, Picture("buttonIcon").texture.width);
         Assert.Equal(99f / 60f, TestScene.Find("buttonIcon").transform.Find("sprite").localScale.y, 3);
+        TestScene.Tap("buttonIcon");
+        Assert.True(TestScene.Logged("SDK showIconAD()"));
     }
 
     [Fact]

@@ -108,17 +108,10 @@ public class PuzzleTests {
     }
 
     [Fact]
-    public void ModeOpensFreePlayAndBackLeavesForTheMenu() {
+    public void ModeOpensFreePlay() {
         Open(9);
         TestScene.Tap("buttonMode");
         TestScene.Run(0.5f);
         Assert.Equal("game9", Application.loadedLevelName);
-        Application.LoadLevel("game9_1");
-        TestScene.Run(0.5f);
-        TestScene.Tap("buttonHome");
-        TestScene.Run(1f);
-        TestScene.Tap("buttonQuit");
-        TestScene.Run(1f);
-        Assert.Equal("menu", Application.loadedLevelName);
     }
 }

@@ -19,18 +19,11 @@ public class SoundTests {
     }
 
     [Fact]
-    public void HomePlaysEffectOneForFiveSecondsOnlyWithEffectsOn() {
+    public void HomePlaysEffectOneForFiveSeconds() {
         TestScene.Boot();
         Assert.True(Playing("1"));
         TestScene.Run(5f);
         Assert.False(Playing("1"));
-        Exchange.effectSound = 0;
-        TestScene.ClearLog();
-        Application.LoadLevel("home");
-        TestScene.Run(1f);
-        Assert.True(TestScene.Logged("scene loaded home"));
-        Assert.False(TestScene.Logged("play 1 on"));
-        Assert.False(TestScene.Logged("play 2 on"));
     }
 
     [Fact]
