@@ -67,6 +67,7 @@ public class AndroidUnityInteraction : MonoBehaviour {
             yield return bundle;
         }
         byte[] data = bundle.bytes;
+        bundle.Dispose();
 
         byte[] decryptedData = Decryption(data);
         data = null;

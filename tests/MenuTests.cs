@@ -80,6 +80,14 @@ public class MenuTests {
         Assert.Equal("game3_1", Application.loadedLevelName);
         Assert.Equal("game3", Exchange.CanvasName);
         Assert.False(TestScene.Logged("error:"));
+        Send("onChangePay", "0_1_6_qq_id");   // the banner closed: the pay dialog, and its close brings the pieces' camera back
+        Send("onCloseBanner", "");
+        TestScene.Run(0.5f);
+        Assert.False(Object.FindObjectOfType<PanelControl2>().Camera2d.activeSelf);
+        TestScene.Tap("buttonClose");
+        TestScene.Run(0.5f);
+        Assert.Null(Dialog("PanelPay"));
+        Assert.True(Object.FindObjectOfType<PanelControl2>().Camera2d.activeSelf);
 
         BackOpens("fanhui");
         TestScene.Tap("buttonQuit");
@@ -186,5 +194,11 @@ public class MenuTests {
         Assert.Null(Dialog());
         Assert.Equal(1, TestScene.Count("play buttonPress"));
         Assert.Equal(1, TestScene.Count("SDK showBanner(TOP)"));
+
+        Object.Destroy(GameObject.FindGameObjectWithTag("locker"));   // with no locker nothing is locked: Back still asks
+        Engine.Step();
+        Back();
+        TestScene.Run(0.5f);
+        Assert.NotNull(Dialog());
     }
 }

@@ -35,7 +35,6 @@ public class PanelGu : MonoBehaviour {
 	void init(){
 		isChange = false;
 		currentKey = UnityEngine.Random.Range (1, 9);
-		gu.transform.localScale *= UIadaptation.getXY ().y;
 		gu.transform.position = buttons [currentKey - 1].transform.position;
 		if (currentKey == 1) {
 			des = new Color (131.0f/255.0f,111.0f/255.0f,1);
@@ -66,6 +65,7 @@ public class PanelGu : MonoBehaviour {
 			des = Color.yellow;
 			gu.transform.localScale = new Vector3(0.9f,0.9f,1);
 		}
+		gu.transform.localScale *= UIadaptation.getXY ().y;
 		isChange = true;
 	}
 	
@@ -184,6 +184,7 @@ public class PanelGu : MonoBehaviour {
 	void onRole1 () {
 		AudioManagerScript.getInstance ().playShame ();
 		role1.GetComponent<tk2dSpriteAnimator> ().Play ("smile");
+		role1.GetComponent<tk2dSpriteAnimator> ().AnimationCompleted -= onAnimationCompleted;
 		role1.GetComponent<tk2dSpriteAnimator> ().AnimationCompleted += onAnimationCompleted;
 	}
 	void onAnimationCompleted (tk2dSpriteAnimator an, tk2dSpriteAnimationClip ac) {

@@ -124,7 +124,7 @@ public class PanelItem7 : MonoBehaviour
 
                 foreach(GameObject game1 in piece.Keys){
                     currentIndex+=1;
-                    int random2=Random.Range(1,list2.Count)-1;
+                    int random2=Random.Range(0,list2.Count);
                     Vector3 dir = game.transform.Find("d" + list2[random2]).position - game1.transform.position;
                     list2.RemoveAt(random2);
                     dir = dir.normalized;

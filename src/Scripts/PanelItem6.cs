@@ -123,7 +123,7 @@ public class PanelItem6 : MonoBehaviour {
                  foreach (GameObject go in piece.Keys)
                  {
                      count++;
-                     int rand1 = Random.Range(1, al.Count) - 1;
+                     int rand1 = Random.Range(0, al.Count);
                      
                      Vector3 dict = part1.transform.Find("d" + al[rand1]).position- go.transform.position;
                      al.RemoveAt(rand1);

@@ -425,6 +425,7 @@ public class PanelPianoFree : MonoBehaviour
         {
             role2.GetComponent<tk2dSpriteAnimator>().PlayFromFrame("smile", 1);
         }
+        role2.GetComponent<tk2dSpriteAnimator>().AnimationCompleted -= onAnimationCompleted;
         role2.GetComponent<tk2dSpriteAnimator>().AnimationCompleted += new System.Action<tk2dSpriteAnimator, tk2dSpriteAnimationClip>(onAnimationCompleted);
 
     }

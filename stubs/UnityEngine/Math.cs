@@ -131,6 +131,7 @@ namespace UnityEngine {
         public static int Min(int a, int b) { return a < b ? a : b; }
         public static int Max(int a, int b) { return a > b ? a : b; }
         public static float Floor(float f) { return (float)Math.Floor(f); }
+        public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
         public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
         public static float Sign(float f) { return f >= 0 ? 1f : -1f; }
         public static float Clamp(float v, float a, float b) { return v < a ? a : v > b ? b : v; }

@@ -136,6 +136,7 @@ public class ADControlInterface : MonoBehaviour {
                 JsonNode_Object n = MyJson.MyJson.Parse(json) as JsonNode_Object;
                 IList<IJsonNode> list = n["exit"].AsList();
                 ADControl.getInstance().NativeCount = list.Count;
+                if (list.Count == 0) ADControl.getInstance().setNativeReady(false);
                 for (int i = 1; i <= list.Count; i++)
                 {
                     string url = list[i-1].asDict()["imageUrl"].ToString();
@@ -155,15 +156,17 @@ public class ADControlInterface : MonoBehaviour {
         {
             yield return (www);
         }
-        if (www.error != null || www.texture == null)
+        Texture2D wwwTexture = www.error != null ? null : www.texture;
+        if (www.error != null || wwwTexture == null)
         {
             
         }
         else
         {
             Texture2D texture2d = null;
-            if (www.texture.width == 8 && www.texture.height == 8)
+            if (wwwTexture.width == 8 && wwwTexture.height == 8)
             {
+                Destroy(wwwTexture);
                 try
                 {
                     WebP.Status status;
@@ -174,7 +177,7 @@ public class ADControlInterface : MonoBehaviour {
                     texture2d = null;
                 }
             }
-            else { texture2d = www.texture; }
+            else { texture2d = wwwTexture; }
 
             if (texture2d == null)
             {
@@ -341,13 +344,14 @@ public class ADControlInterface : MonoBehaviour {
         {
             yield return (www);
         }
-        if (www.error != null || www.texture == null)
+        Texture2D wwwTexture = www.error != null ? null : www.texture;
+        if (www.error != null || wwwTexture == null)
         {
             isDownloadingList[url] = false;
         }
         else
         {
-            Sprite t2s = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f)); ;
+            Sprite t2s = Sprite.Create(wwwTexture, new Rect(0, 0, wwwTexture.width, wwwTexture.height), new Vector2(0.5f, 0.5f)); ;
             ADControl.getInstance().IconSprites[url] = t2s;
             isDownloadingList[url] = false;
             if (ADControl.getInstance().HomeButtonCallBack != null) {

@@ -132,7 +132,7 @@ public class PanelItem9 : MonoBehaviour {
 				{
 					f += 1;
 
-					int r = Random.Range(1, listI.Count) - 1;
+					int r = Random.Range(0, listI.Count);
 
 					Vector3 d1 = o.transform.Find("d" + listI[r]).position - kvp.Key.transform.position;
 					listI.RemoveAt(r);

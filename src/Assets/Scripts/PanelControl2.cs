@@ -75,6 +75,10 @@ public class PanelControl2 : MonoBehaviour
 					}
 					ADControl.getInstance().IsCanShowRest = true;
 					Destroy(panelPay);
+					if(isPiece){
+						Camera2d.SetActive(true);
+						Camera3d.SetActive(false);
+					}
 				}
 			});
 		}
@@ -259,7 +263,7 @@ public class PanelControl2 : MonoBehaviour
 		Camera2d.SetActive(false);
 		Camera3d.SetActive(true);
 		panelItem.SendMessage("play",currentItem);
-		int repeat = (int)(au.clip.length)*2;
+		int repeat = Mathf.CeilToInt(au.clip.length*2);
 		au.loop = false;
 		au.Play();
 		transform.DOScaleZ(1,0.5f).SetLoops(repeat).OnStepComplete(delegate{			

@@ -169,6 +169,7 @@ public class PanelGame3 : MonoBehaviour {
 
         if (downNum == 0)
         {
+            preKey = 0;
             return;
         }
 

@@ -104,7 +104,7 @@ public class PanelItem13 : MonoBehaviour {
 				}
 				foreach (GameObject key in piece.Keys) {
 					index2++;
-					int rrr = UnityEngine.Random.Range (1, listRandom.Count) - 1;
+					int rrr = UnityEngine.Random.Range (0, listRandom.Count);
 					Vector3 v1 = pieceRoot.transform.Find ("d" + listRandom [rrr]).position - key.transform.position;
 					listRandom.RemoveAt (rrr);
 					v1 = v1.normalized;

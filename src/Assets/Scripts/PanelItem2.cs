@@ -133,7 +133,7 @@ public class PanelItem2 : MonoBehaviour
                 foreach (GameObject item in piece.Keys)
                 {
                     pieceNum++;
-                    int rand = Random.Range(1, listRandom.Count) - 1;
+                    int rand = Random.Range(0, listRandom.Count);
                     Vector3 f = go.transform.Find("d" +listRandom[rand]).position - item.transform.position;
                     listRandom.RemoveAt(rand);
                     f = f.normalized;

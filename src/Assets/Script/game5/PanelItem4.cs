@@ -138,7 +138,7 @@ public class PanelItem4 : MonoBehaviour {
 				{
 					j_index ++ ;
 
-					int index = UnityEngine.Random.Range(1,testList.Count)-1;
+					int index = UnityEngine.Random.Range(0,testList.Count);
 					Vector3 vdir = obj.transform.Find("d"+testList[index]).position - kvp.Key.transform.position;
 					testList.RemoveAt(index);
 

@@ -120,7 +120,7 @@ public class PanelItem3 : MonoBehaviour {
 					index2 ++;
 
 
-					int randomIndex = UnityEngine.Random.Range(1, listIndex.Count)-1;
+					int randomIndex = UnityEngine.Random.Range(0, listIndex.Count);
 
 					Vector3 direction = panel.transform.Find("d"+listIndex[randomIndex]).position-ys.transform.position;
 					listIndex.RemoveAt(randomIndex);

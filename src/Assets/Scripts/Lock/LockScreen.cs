@@ -38,7 +38,7 @@ public class LockScreen {
 		
 		public bool isLocking(){
 		
-					if(locker.GetComponent<BoxCollider>().enabled){
+					if(locker!=null && locker.GetComponent<BoxCollider>().enabled){
 		
 							return true;
 							

@@ -121,6 +121,7 @@ public class HomeControl : MonoBehaviour
 		deltaTime += Time.deltaTime;
 
 		if (deltaTime >= 0.05f) {
+			deltaTime = 0;
 			alpha1 += value1; 
 			sprite1.color = new Color (1, 1, 1, alpha1);
 			alpha2 += value2; 
@@ -245,6 +246,7 @@ public class HomeControl : MonoBehaviour
 		AudioManagerScript.getInstance ().playShame ();
 		role3.GetComponent<tk2dSpriteAnimator> ().Play ("smile");
 
+		role3.GetComponent<tk2dSpriteAnimator> ().AnimationCompleted -= onAnimationCompleted;
 		role3.GetComponent<tk2dSpriteAnimator> ().AnimationCompleted += onAnimationCompleted;
 	}
 
@@ -252,6 +254,7 @@ public class HomeControl : MonoBehaviour
 	{
 		AudioManagerScript.getInstance ().playSmile ();
 		role2.GetComponent<tk2dSpriteAnimator> ().Play ("smile");
+		role2.GetComponent<tk2dSpriteAnimator> ().AnimationCompleted -= onAnimationCompleted;
 		role2.GetComponent<tk2dSpriteAnimator> ().AnimationCompleted += onAnimationCompleted;
 	}
 

@@ -250,6 +250,8 @@ public class PanelMenu : MonoBehaviour
 
             AudioManagerScript.getInstance().stopEffectCommon(1);
 
+            MainJson.getInstance().Callback -= onJsonCallBack;
+
             ADControl.getInstance().MiniGameCallBack -= onMiniGame;
 
             ADControl.getInstance().PanelRestShowCallBack -= onPanelRestShow;

@@ -105,7 +105,7 @@ public class PanelItem8 : MonoBehaviour
 				}
 				foreach(GameObject key in piece.Keys){
 					index1++;
-					int a=Random.Range(1,list.Count)-1;
+					int a=Random.Range(0,list.Count);
 					Vector3 v3=this_item.transform.Find("d"+list[a]).position-key.transform.position;
 					list.RemoveAt(a);
 					v3=v3.normalized;

@@ -99,7 +99,7 @@ public class PanelItem5 : MonoBehaviour {
 				}
 				foreach(GameObject key in piece.Keys){
 					indexPiece++;
-					int index1=Random.Range(1,listIndex.Count)-1;
+					int index1=Random.Range(0,listIndex.Count);
 					Vector3 dir=panel.transform.Find("d"+(listIndex[index1])).position-key.transform.position;
 					listIndex.RemoveAt(index1);
 					dir=dir.normalized;

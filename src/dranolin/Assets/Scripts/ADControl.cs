@@ -170,7 +170,7 @@ public class ADControl
             {
                 bannerCallBack(ADSTATE.ABANDON, 0);
             }
-            bannerCallBack += bd;
+            bannerCallBack = bd;
         }
         else
         {
@@ -212,7 +212,7 @@ public class ADControl
             {
                 bannerCallBack(ADSTATE.ABANDON, 0);
             }
-            bannerCallBack += bd;
+            bannerCallBack = bd;
         }
         else
         {
@@ -453,7 +453,7 @@ public class ADControl
             {
                 nativeCallBack(ADSTATE.ABANDON, null);
             }
-            nativeCallBack += nd;
+            nativeCallBack = nd;
         }
         else
         {

@@ -135,7 +135,7 @@ public class PanelItem10 : MonoBehaviour {
 				{
 					temp3++;
 
-					int index1=UnityEngine.Random.Range(1,list.Count)-1;
+					int index1=UnityEngine.Random.Range(0,list.Count);
 
 					Vector3 pos=obj.transform.Find("d"+list[index1]).position-go.transform.position;
 

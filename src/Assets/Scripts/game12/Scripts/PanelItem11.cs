@@ -134,7 +134,7 @@ public class PanelItem11 : MonoBehaviour
                 foreach (GameObject obj in this.piece.Keys)
                 {
                     cc++;
-                    int index = UnityEngine.Random.Range(1, listRandom.Count) - 1;
+                    int index = UnityEngine.Random.Range(0, listRandom.Count);
                     Vector3 vDirection = curItem.transform.Find("d" + listRandom[index]).position - obj.transform.position;
                     listRandom.RemoveAt(index);
                     vDirection = vDirection.normalized;

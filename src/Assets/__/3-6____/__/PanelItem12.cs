@@ -157,7 +157,7 @@ public class PanelItem12 : MonoBehaviour
                 foreach (GameObject go in piece.Keys)
                 {
                     key++;
-                    int index = Random.Range(1, temp.Count) - 1;
+                    int index = Random.Range(0, temp.Count);
                     Vector3 vForce = _go.transform.Find("d" + temp[index]).position - go.transform.position;
                     temp.RemoveAt(index);
                     vForce = vForce.normalized;
