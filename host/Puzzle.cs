@@ -6,7 +6,7 @@ using System.Reflection;
 using UnityEngine;
 
 public static class Puzzle {
-    /// <summary>The PanelItem class number of a game (DESIGN.md's table).</summary>
+    /// <summary>The PanelItem class number of a game.</summary>
     public static int Item(int game) { return game == 1 ? 9 : game == 2 ? 13 : game - 1; }
 
     public static void Build(int game) {

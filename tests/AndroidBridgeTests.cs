@@ -1,4 +1,4 @@
-// The Android bridge and its ad SDK (issue 3): what the SDK sends reaches the game's screens, and what they ask reaches the SDK.
+// The Android bridge and its ad SDK: what the SDK sends reaches the game's screens, and what they ask reaches the SDK.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Menus and dialogs (issue 4): start, quit, pick a game, back, the rest reminder, pay, and the lock while a dialog slides.
+// Menus and dialogs: start, quit, pick a game, back, the rest reminder, pay, and the lock while a dialog slides.
 using System.Linq;
 using UnityEngine;
 using Xunit;

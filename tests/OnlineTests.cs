@@ -1,4 +1,4 @@
-// Online content (issue 5): the WX config with its tile and panel, native ad images, the icon image, mini-game bundles.
+// Online content: the WX config with its tile and panel, native ad images, the icon image, mini-game bundles.
 // Everything is served from 127.0.0.1 (a tiny HttpListener on a free port) or from files, and its address is given the way the SDK gives it.
 using System;
 using System.Buffers.Binary;
