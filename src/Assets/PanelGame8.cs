@@ -29,7 +29,7 @@ public class PanelGame8 : MonoBehaviour {
         ADControl.getInstance().IsShow = true;
         if (type.Equals("xiuxi"))
         {
-            GameObject panelExit = Instantiate(panelExitInstantiate) as GameObject;
+            GameObject panelExit = Instantiate(panelExitInstantiate);
             panelExit.GetComponent<PanelExit>().initDelegate("xiuxi", new PanelExit.panelClose((string paras, string paras2) =>
             {
                 ADControl.getInstance().IsShow = false;
@@ -43,7 +43,7 @@ public class PanelGame8 : MonoBehaviour {
         }
         else
         {
-            GameObject panelPay = Instantiate(panelPayInstantiate) as GameObject;
+            GameObject panelPay = Instantiate(panelPayInstantiate);
             panelPay.GetComponent<PanelPay>().initDelegate(str, string.Empty, new PanelPay.panelClose((string paras, string paras2) =>
             {
                 ADControl.getInstance().IsShow = false;
@@ -142,7 +142,7 @@ public class PanelGame8 : MonoBehaviour {
         au.Play();
         StartCoroutine(waitToDestroy(au));
 
-        GameObject yinfu = GameObject.Instantiate(yinfuInstantiate) as GameObject;
+        GameObject yinfu = GameObject.Instantiate(yinfuInstantiate);
         yinfu.GetComponent<tk2dSprite>().SetSprite(UnityEngine.Random.Range(1, 5) + "0001");
         yinfu.transform.localEulerAngles = new Vector3(0, 0, UnityEngine.Random.Range(-20, 20));
         Vector3 vec3 = Camera.main.ScreenToWorldPoint(Input.mousePosition);
@@ -153,7 +153,7 @@ public class PanelGame8 : MonoBehaviour {
             Destroy(yinfu);
         });
 
-        GameObject circle = GameObject.Instantiate(circleInstantiate) as GameObject;
+        GameObject circle = GameObject.Instantiate(circleInstantiate);
         vec3.x = item.transform.position.x;
         vec3.y = item.transform.position.y;
         circle.transform.position = vec3;
@@ -172,7 +172,7 @@ public class PanelGame8 : MonoBehaviour {
         ADControl.getInstance().hideBanner(true);
         ADControl.getInstance().IsCanShowRest = false;
         ADControl.getInstance().IsShow = true;
-        GameObject panelExit = Instantiate(panelExitInstantiate) as GameObject;
+        GameObject panelExit = Instantiate(panelExitInstantiate);
         panelExit.GetComponent<PanelExit>().initDelegate("fanhui", new PanelExit.panelClose((string paras, string paras2) =>
         {
             ADControl.getInstance().IsShow = false;

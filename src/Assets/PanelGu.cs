@@ -100,7 +100,7 @@ public class PanelGu : MonoBehaviour {
 			init();
 		}
 		AudioManagerScript.getInstance ().playGu (name);
-		GameObject	txGO = (GameObject)Instantiate(guTXInstantiate,buttons [name- 1].transform.position ,gameObject.transform.rotation);
+		GameObject	txGO = Instantiate(guTXInstantiate,buttons [name- 1].transform.position ,gameObject.transform.rotation);
 		if (name == 1) {
 			txGO.transform.GetComponent<tk2dSprite>().color = new Color (131.0f/255.0f,111.0f/255.0f,1);
 			txGO.transform.localScale = new Vector3(1,1,1);

@@ -159,7 +159,7 @@ public class PanelItem7 : MonoBehaviour
 
     void play(int currentItem)
     {
-         GameObject yinfu=UnityEngine.Object.Instantiate(yinfuInstantiate) as GameObject;
+         GameObject yinfu=UnityEngine.Object.Instantiate(yinfuInstantiate);
          yinfu.GetComponent<tk2dSprite>().SetSprite(Random.Range(1, 5) + "0001");
          yinfu.transform.localEulerAngles = new Vector3(0, 0, Random.Range(-20, 20));
          yinfu.transform.parent = item[currentItem - 1].transform;
@@ -320,7 +320,7 @@ public class PanelItem7 : MonoBehaviour
                     item.transform.DOLocalMove(Vector3.zero, 5).SetSpeedBased().OnComplete(() =>
                     {
                         AudioManagerScript.getInstance().playFind();
-                        GameObject star=Instantiate(starInstantiate) as GameObject;
+                        GameObject star=Instantiate(starInstantiate);
                         star.transform.position = kvp.Key.transform.position;
                         Destroy(star, 1);
                         item.GetComponent<Collider2D>().enabled = true;

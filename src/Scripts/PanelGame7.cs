@@ -196,7 +196,7 @@ public class PanelGame7 : MonoBehaviour {
         }
         au.Play();
            StartCoroutine(waitToDestroy(au));
-        GameObject yinfu = (GameObject)Instantiate(yinfuInstantiate);
+        GameObject yinfu = Instantiate(yinfuInstantiate);
         yinfu.GetComponent<tk2dSprite>().SetSprite(Random.Range(1,5)+"0001");
         yinfu.transform.localEulerAngles = new Vector3(0, 0, Random.Range(-20, 20));
         Vector3 vv = Camera.main.ScreenToWorldPoint(Input.mousePosition);
@@ -226,7 +226,7 @@ public class PanelGame7 : MonoBehaviour {
        ADControl.getInstance().hideBanner(true);
        ADControl.getInstance().IsCanShowRest = false;
        ADControl.getInstance().IsShow = true;
-       GameObject panelExit =(GameObject) Instantiate(panelExitInstantiate);
+       GameObject panelExit =Instantiate(panelExitInstantiate);
        panelExit.GetComponent<PanelExit>().initDelegate("fanhui",(paras,paras2)=>{
            ADControl.getInstance().IsShow = false;
           if(paras.Equals("close")){

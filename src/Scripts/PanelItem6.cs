@@ -161,7 +161,7 @@ public class PanelItem6 : MonoBehaviour {
 
 
     private void play(int currentItem) { 
-      GameObject yinfu = (GameObject)Instantiate(yinfuInstantiate);
+      GameObject yinfu = Instantiate(yinfuInstantiate);
       yinfu.GetComponent<tk2dSprite>().SetSprite(Random.Range(1, 5) + "0001");
       yinfu.transform.localEulerAngles = new Vector3(0, 0, Random.Range(-20, 20));
        yinfu.transform.parent = item[currentItem - 1].transform;
@@ -314,7 +314,7 @@ public class PanelItem6 : MonoBehaviour {
                     item.transform.DOLocalMove(Vector3.zero, 5).SetSpeedBased(true).OnComplete(()=>{
                         
                      AudioManagerScript.getInstance().playFind();
-                      GameObject tempgo =(GameObject) Instantiate(starInstantiate);
+                      GameObject tempgo =Instantiate(starInstantiate);
                       tempgo.transform.position = kvp.Key.transform.position;
                       Destroy(tempgo, 1);
                       item.GetComponent<Collider2D>().enabled = true;

@@ -43,7 +43,7 @@ public class PanelControl2 : MonoBehaviour
 		ADControl.getInstance().IsShow = true;
 		if(type.Equals("xiuxi"))
 		{
-			GameObject panelExit = Instantiate(panelExitInstantiate) as GameObject;
+			GameObject panelExit = Instantiate(panelExitInstantiate);
 			panelExit.GetComponent<PanelExit>().initDelegate("xiuxi", delegate(string paras, string paras2)
 			{
 				ADControl.getInstance().IsShow = false; 
@@ -63,7 +63,7 @@ public class PanelControl2 : MonoBehaviour
 				}
 			});
 		}else{
-			GameObject panelPay = Instantiate(panelPayInstantiate) as GameObject;
+			GameObject panelPay = Instantiate(panelPayInstantiate);
 			panelPay.GetComponent<PanelPay>().initDelegate(str, string.Empty, delegate(string paras, string paras2)
 			{
 				ADControl.getInstance().IsShow = false;
@@ -119,7 +119,7 @@ public class PanelControl2 : MonoBehaviour
 	void onTouch(tk2dUIItem item)
 	{
 		if (isSound) {
-			GameObject pressFX = Instantiate(pressInstantiate) as GameObject;
+			GameObject pressFX = Instantiate(pressInstantiate);
 			Vector3 temp = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 			temp.z = 0;
 			pressFX.transform.position = temp;
@@ -156,7 +156,7 @@ public class PanelControl2 : MonoBehaviour
 				
 				panelItem.SendMessage("play",currentItem);
 				
-				GameObject press = Instantiate(pressInstantiate) as GameObject;
+				GameObject press = Instantiate(pressInstantiate);
 				Vector3 truePos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 				truePos.z = 0;
 				press.transform.position = truePos;
@@ -174,7 +174,7 @@ public class PanelControl2 : MonoBehaviour
 		ADControl.getInstance().IsCanShowRest = false;
 		ADControl.getInstance().IsShow = true;
 		
-		GameObject panelExit = Instantiate(panelExitInstantiate) as GameObject;
+		GameObject panelExit = Instantiate(panelExitInstantiate);
 		panelExit.GetComponent<PanelExit>().initDelegate("fanhui", delegate(string paras, string paras2)
 		{
 			ADControl.getInstance().IsShow = false; 

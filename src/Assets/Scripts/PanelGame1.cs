@@ -32,7 +32,7 @@ public class PanelGame1 : MonoBehaviour
 		ADControl.getInstance().IsShow = true;
 		if(type.Equals("xiuxi"))
 		{
-			GameObject panelExit = Instantiate(panelExitInstantiate) as GameObject;
+			GameObject panelExit = Instantiate(panelExitInstantiate);
 			panelExit.GetComponent<PanelExit>().initDelegate("xiuxi", delegate(string paras, string paras2)
 			{
 				ADControl.getInstance().IsShow = false; 
@@ -45,7 +45,7 @@ public class PanelGame1 : MonoBehaviour
 				}
 			});
 		}else{
-			GameObject panelPay = Instantiate(panelPayInstantiate) as GameObject;
+			GameObject panelPay = Instantiate(panelPayInstantiate);
 			panelPay.GetComponent<PanelPay>().initDelegate(str, string.Empty, delegate(string paras, string paras2)
 			{
 				ADControl.getInstance().IsShow = false;
@@ -133,7 +133,7 @@ public class PanelGame1 : MonoBehaviour
 		au.clip = clips[num-1];
 		au.Play();
 		StartCoroutine(waitToDestroy(au));
-		GameObject yinfu = Instantiate(yinfuInstantiate) as GameObject;
+		GameObject yinfu = Instantiate(yinfuInstantiate);
 		yinfu.GetComponent<tk2dSprite>().SetSprite(Random.Range(1,5)+"0001");
 		yinfu.transform.localEulerAngles = new Vector3(0,0,Random.Range(-20,20));
 		Vector3 truePos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
@@ -158,7 +158,7 @@ public class PanelGame1 : MonoBehaviour
 		ADControl.getInstance().IsCanShowRest = false;
 		ADControl.getInstance().IsShow = true;
 		
-		GameObject panelExit = Instantiate(panelExitInstantiate) as GameObject;
+		GameObject panelExit = Instantiate(panelExitInstantiate);
 		panelExit.GetComponent<PanelExit>().initDelegate("fanhui", delegate(string paras, string paras2)
 		{
 			ADControl.getInstance().IsShow = false; 

@@ -37,7 +37,7 @@ public class PanelGame3 : MonoBehaviour {
         ADControl.getInstance().IsShow = true;
         if (type.Equals("xiuxi"))
         {
-            GameObject panelExit = (GameObject)Instantiate(panelExitInstantiate);
+            GameObject panelExit = Instantiate(panelExitInstantiate);
             panelExit.GetComponent<PanelExit>().initDelegate("xiuxi", new PanelExit.panelClose((paras, paras2) =>
             {
                 ADControl.getInstance().IsShow = false;
@@ -53,7 +53,7 @@ public class PanelGame3 : MonoBehaviour {
         }
         else
         {
-            GameObject panelPay = (GameObject)Instantiate(panelPayInstantiate);
+            GameObject panelPay = Instantiate(panelPayInstantiate);
             panelPay.GetComponent<PanelPay>().initDelegate(str, string.Empty, new PanelPay.panelClose((paras, paras2) =>
             {
                 ADControl.getInstance().IsShow = false;
@@ -197,7 +197,7 @@ public class PanelGame3 : MonoBehaviour {
         a.Play();
         StartCoroutine(waitToDestroy(a));
 
-        GameObject yinfu = (GameObject)Instantiate(yinfuInstantiate);
+        GameObject yinfu = Instantiate(yinfuInstantiate);
         yinfu.GetComponent<tk2dSprite>().SetSprite(Random.Range(1, 5) + "0001");
         yinfu.transform.localEulerAngles = new Vector3(0, 0, Random.Range(-20, 20));
         Vector3 p = Camera.main.ScreenToWorldPoint(Input.mousePosition);
@@ -223,7 +223,7 @@ public class PanelGame3 : MonoBehaviour {
         ADControl.getInstance().hideBanner(true);
         ADControl.getInstance().IsCanShowRest = false;
         ADControl.getInstance().IsShow = true;
-        GameObject panelExit = (GameObject)Instantiate(panelExitInstantiate);
+        GameObject panelExit = Instantiate(panelExitInstantiate);
         panelExit.GetComponent<PanelExit>().initDelegate("fanhui", new PanelExit.panelClose((paras, paras2) =>
         {
             ADControl.getInstance().IsShow = false;

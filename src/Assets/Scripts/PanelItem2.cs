@@ -171,7 +171,7 @@ public class PanelItem2 : MonoBehaviour
 
     void play(int currentItem)
     {
-        GameObject yinfu = (GameObject)Instantiate(yinfuInstantiate);
+        GameObject yinfu = Instantiate(yinfuInstantiate);
         yinfu.GetComponent<tk2dSprite>().SetSprite(Random.Range(1, 5) + "0001");
         yinfu.transform.localEulerAngles = new Vector3(0, 0, Random.Range(-20, 20));
         yinfu.transform.parent = item[currentItem-1].transform;
@@ -324,7 +324,7 @@ public class PanelItem2 : MonoBehaviour
                         {
                            
                             AudioManagerScript.getInstance().playFind();
-                            GameObject star=(GameObject)Instantiate(starInstantiate);
+                            GameObject star=Instantiate(starInstantiate);
                             star.transform.position=kvp.Key.transform.position;
                             Destroy(star,1);
 

@@ -122,7 +122,7 @@ public class PanelGame4 : MonoBehaviour {
 		
 		Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 		RaycastHit hit;
-		LayerMask mask = (LayerMask)(1 << LayerMask.NameToLayer("down"));
+		LayerMask mask = 1 << LayerMask.NameToLayer("down");
 		if(Physics.Raycast(ray,out hit,200,mask.value)){
 			GameObject a = hit.collider.gameObject;
 			check = int.Parse(a.name);

@@ -67,7 +67,7 @@ public class PanelHome : MonoBehaviour
 				else
 				{
 
-						GameObject panelPay = Instantiate(panelPayInstantiate) as GameObject;
+						GameObject panelPay = Instantiate(panelPayInstantiate);
 
 			                  panelPay.GetComponent<PanelPay>().initDelegate(str, string.Empty, delegate (string paras,string paras2) {
                         ADControl.getInstance().IsShow = false;
@@ -188,7 +188,7 @@ public class PanelHome : MonoBehaviour
 		ADControl.getInstance().PanelRestShowCallBack -= onPanelRestShow;
 		ADControl.getInstance().HomeButtonCallBack -= onHomeButton;
 		ADControl.getInstance().IsCanShowRest = false;
-		GameObject push = Instantiate(panelLoadingInstantiate) as GameObject;
+		GameObject push = Instantiate(panelLoadingInstantiate);
 		push.GetComponent<PanelLoading>().initDelegate(delegate(string paras) {
 			if (paras.Equals("close")) {
 				AudioManagerScript.getInstance().stopEffectCommon(1);
@@ -211,7 +211,7 @@ public class PanelHome : MonoBehaviour
 
     ADControl.getInstance().IsShow = true;
 
-    GameObject panelExit = Instantiate(panelExitInstantiate) as GameObject;
+    GameObject panelExit = Instantiate(panelExitInstantiate);
 
     panelExit.GetComponent<PanelExit>().initDelegate("fanhui", delegate (string paras,string paras2) {
 

@@ -40,7 +40,7 @@ public class PanelMenu : MonoBehaviour
         ADControl.getInstance().IsShow = true;
         if (type.Equals("xiuxi"))
         {
-            GameObject panelExit = Instantiate(panelExitInstantiate) as GameObject;
+            GameObject panelExit = Instantiate(panelExitInstantiate);
 
             panelExit.GetComponent<PanelExit>().initDelegate("xiuxi", delegate (string paras, string paras2) {
                 if (paras2.Equals("1"))
@@ -64,7 +64,7 @@ public class PanelMenu : MonoBehaviour
         else
         {
 
-            GameObject panelPay = Instantiate(panelPayInstantiate) as GameObject;
+            GameObject panelPay = Instantiate(panelPayInstantiate);
 
             panelPay.GetComponent<PanelPay>().initDelegate(str, string.Empty, delegate (string paras, string paras2) {
                 ADControl.getInstance().IsShow = false;
@@ -207,7 +207,7 @@ public class PanelMenu : MonoBehaviour
 
         ADControl.getInstance().IsShow = true;
 
-        GameObject panelExit = Instantiate(panelExitInstantiate) as GameObject;
+        GameObject panelExit = Instantiate(panelExitInstantiate);
 
         panelExit.GetComponent<PanelExit>().initDelegate("tuichu", delegate (string paras, string paras2) {
             if (paras2.Equals("1"))
@@ -450,7 +450,7 @@ public class PanelMenu : MonoBehaviour
 
         ADControl.getInstance().IsShow = true;
 
-        GameObject panelPay = Instantiate(panelPayInstantiate) as GameObject;
+        GameObject panelPay = Instantiate(panelPayInstantiate);
 
         panelPay.GetComponent<PanelPay>().initDelegate("homeButton", string.Empty, delegate (string paras, string paras2) {
             ADControl.getInstance().IsShow = false;

@@ -42,7 +42,7 @@ public class PanelGame9 : MonoBehaviour
 		ADControl.getInstance ().IsCanShowRest = false;
 		ADControl.getInstance ().IsShow = true;
 		if (type.Equals ("xiuxi")) {
-			GameObject panelExit = (GameObject)Instantiate (panelExitInstantiate);
+			GameObject panelExit = Instantiate (panelExitInstantiate);
 			panelExit.GetComponent<PanelExit> ().initDelegate ("xiuxi", delegate(string paras,string paras2) {
 				ADControl.getInstance ().IsShow = false;
 				if (paras.Equals ("quit")) {
@@ -52,7 +52,7 @@ public class PanelGame9 : MonoBehaviour
 				}
 			});
 		} else {
-			GameObject panelPay = (GameObject)Instantiate (panelPayInstantiate);
+			GameObject panelPay = Instantiate (panelPayInstantiate);
 			panelPay.GetComponent<PanelPay> ().initDelegate (str, string.Empty, delegate(string paras,string paras2) {
 
 				ADControl.getInstance().IsShow=false;
@@ -138,7 +138,7 @@ public class PanelGame9 : MonoBehaviour
 		int currentSound = 0;
 		Ray ray = Camera.main.ScreenPointToRay (Input.mousePosition);
 		RaycastHit hit;
-		LayerMask mask = (LayerMask)(1 << LayerMask.NameToLayer ("down"));
+		LayerMask mask = 1 << LayerMask.NameToLayer ("down");
 		if (Physics.Raycast (ray, out hit, 200f, mask.value)) {			
 			GameObject switchBtn = hit.collider.gameObject;
 			currentSound = int.Parse (switchBtn.name);
@@ -164,7 +164,7 @@ public class PanelGame9 : MonoBehaviour
 		}
 		au.Play ();
 		StartCoroutine(waitToDestroy(au));
-		GameObject yinfu = (GameObject)Instantiate (yinfuInstantiate);
+		GameObject yinfu = Instantiate (yinfuInstantiate);
 		yinfu.GetComponent<tk2dSprite> ().SetSprite (Random.Range (1, 5) + "0001");
 		yinfu.transform.localEulerAngles = new Vector3 (0, 0, Random.Range (-20, 20));
 		Vector3 v2 = Camera.main.ScreenToWorldPoint (Input.mousePosition);
@@ -188,7 +188,7 @@ public class PanelGame9 : MonoBehaviour
 		ADControl.getInstance ().hideBanner (true);
 		ADControl.getInstance ().IsCanShowRest = false;
 		ADControl.getInstance ().IsShow = true;
-		GameObject panelExit = (GameObject)Instantiate (panelExitInstantiate);
+		GameObject panelExit = Instantiate (panelExitInstantiate);
 		panelExit.GetComponent<PanelExit> ().initDelegate ("fanhui", delegate(string paras,string paras2) {
 			ADControl.getInstance().IsShow=false;
 			if (paras.Equals ("close")) {

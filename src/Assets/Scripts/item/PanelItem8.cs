@@ -233,7 +233,7 @@ public class PanelItem8 : MonoBehaviour
 				if(kvp.Key.name.Equals("child")){
 					continue;
 				}
-				if(Vector2.Distance((Vector2)(item.gameObject.transform.position),(Vector2)(kvp.Key.transform.position))<=0.5f){
+				if(Vector2.Distance(item.gameObject.transform.position,kvp.Key.transform.position)<=0.5f){
 
 					newParent=kvp.Key.transform;
 					item.GetComponent<Collider2D>().enabled=false;

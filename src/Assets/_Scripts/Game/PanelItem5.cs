@@ -124,7 +124,7 @@ public class PanelItem5 : MonoBehaviour {
 	}
 	
 	private void play(int currentItem){
-		GameObject yinfu=Instantiate(yinfuInstantiate) as GameObject;
+		GameObject yinfu=Instantiate(yinfuInstantiate);
 		yinfu.GetComponent<tk2dSprite>().SetSprite(Random.Range(1,5)+"0001");
 		yinfu.transform.localEulerAngles=new Vector3(0,0,Random.Range(-20,20));
 		yinfu.transform.parent=item[currentItem-1].transform;
@@ -237,7 +237,7 @@ public class PanelItem5 : MonoBehaviour {
 					item.transform.DOLocalMove (Vector3.zero, 5).SetSpeedBased (true).OnComplete (() => {
 						AudioManagerScript.getInstance().playFind();
 						//播放那个粒子
-						GameObject star=Instantiate(starInstantiate) as GameObject;
+						GameObject star=Instantiate(starInstantiate);
 						star.transform.position=kvp.Key.transform.position;
 						Destroy(star,1);
 						item.GetComponent<Collider2D> ().enabled = true;

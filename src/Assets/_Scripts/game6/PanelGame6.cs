@@ -31,7 +31,7 @@ public class PanelGame6 : MonoBehaviour {
         ADControl.getInstance().IsShow = true;
         if (type.Equals("xiuxi"))
         {
-            GameObject panelExit = Instantiate(panelExitInstantiate) as GameObject;
+            GameObject panelExit = Instantiate(panelExitInstantiate);
 
             panelExit.GetComponent<PanelExit>().initDelegate("xiuxi", (paras, paras2) =>
             {
@@ -48,7 +48,7 @@ public class PanelGame6 : MonoBehaviour {
         }
         else
         {
-            GameObject panelPay = Instantiate(panelPayInstantiate) as GameObject;
+            GameObject panelPay = Instantiate(panelPayInstantiate);
 
             panelPay.GetComponent<PanelPay>().initDelegate(str, string.Empty, (paras, paras2) =>
             {

@@ -38,7 +38,7 @@ public class PanelGame11 : MonoBehaviour {
 		ADControl.getInstance().IsShow=true;
 		if(type.Equals("xiuxi"))
 		{
-			GameObject panelExit = GameObject.Instantiate(panelExitInstantiate) as GameObject;
+			GameObject panelExit = GameObject.Instantiate(panelExitInstantiate);
 			panelExit.GetComponent<PanelExit>().initDelegate("xiuxi",delegate(string paras,string paras2){
 				ADControl.getInstance().IsShow=false;
 				if (paras.Equals("quit"))
@@ -50,7 +50,7 @@ public class PanelGame11 : MonoBehaviour {
 			});
 		}else
 		{
-			GameObject panelPay = GameObject.Instantiate(panelPayInstantiate) as GameObject;
+			GameObject panelPay = GameObject.Instantiate(panelPayInstantiate);
 			panelPay.GetComponent<PanelPay>().initDelegate(str,string.Empty,delegate(string paras,string paras2){
 				ADControl.getInstance().IsShow=false;
 				if (paras.Equals("close"))
@@ -189,7 +189,7 @@ public class PanelGame11 : MonoBehaviour {
 		
 		ADControl.getInstance().IsShow=true;
 		
-		GameObject panelExit = GameObject.Instantiate(panelExitInstantiate) as GameObject;
+		GameObject panelExit = GameObject.Instantiate(panelExitInstantiate);
 		panelExit.GetComponent<PanelExit>().initDelegate("fanhui",delegate(string paras,string paras2){
 			ADControl.getInstance().IsShow=false;
 			if (paras.Equals("close"))

@@ -32,7 +32,7 @@ public class PanelGame12 : MonoBehaviour
         ADControl.getInstance().IsShow = true;
         if (type.Equals("xiuxi"))
         {
-            GameObject panelExit = GameObject.Instantiate(this.panelExitInstantiate) as GameObject;
+            GameObject panelExit = GameObject.Instantiate(this.panelExitInstantiate);
             panelExit.GetComponent<PanelExit>().initDelegate("xiuxi", (paras, paras2) =>
             {
                 ADControl.getInstance().IsShow = false;
@@ -46,7 +46,7 @@ public class PanelGame12 : MonoBehaviour
         }
         else
         {
-            GameObject panelPay = GameObject.Instantiate(this.panelPayInstantiate) as GameObject;
+            GameObject panelPay = GameObject.Instantiate(this.panelPayInstantiate);
             panelPay.GetComponent<PanelPay>().initDelegate(str, string.Empty, (paras, paras2) =>
             {
                 ADControl.getInstance().IsShow = false;                
@@ -153,7 +153,7 @@ public class PanelGame12 : MonoBehaviour
         StartCoroutine(waitToDestroy(au, item.GetComponent<tk2dSprite>()));
 
         // 添加音符
-        GameObject yinfu = GameObject.Instantiate(this.yinfuInstantiate) as GameObject;
+        GameObject yinfu = GameObject.Instantiate(this.yinfuInstantiate);
         yinfu.GetComponent<tk2dSprite>().SetSprite(Random.Range(1, 5) + "0001");
         yinfu.transform.localEulerAngles = new Vector3(0, 0, Random.Range(-20, 20));
         Vector3 v = Camera.main.ScreenToWorldPoint(Input.mousePosition);
@@ -184,7 +184,7 @@ public class PanelGame12 : MonoBehaviour
         ADControl.getInstance().hideBanner(true);
         ADControl.getInstance().IsCanShowRest = false;
         ADControl.getInstance().IsShow = true;
-        GameObject panelExit = Instantiate(this.panelExitInstantiate) as GameObject;
+        GameObject panelExit = Instantiate(this.panelExitInstantiate);
         panelExit.GetComponent<PanelExit>().initDelegate("fanhui", (paras, paras2) =>
         {
             ADControl.getInstance().IsShow = false;

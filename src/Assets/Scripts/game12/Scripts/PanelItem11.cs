@@ -174,7 +174,7 @@ public class PanelItem11 : MonoBehaviour
     private void play(int currentItem)
     {
         // 添加音符
-        GameObject yinfu = GameObject.Instantiate(this.yinfuInstantiate) as GameObject;
+        GameObject yinfu = GameObject.Instantiate(this.yinfuInstantiate);
         yinfu.GetComponent<tk2dSprite>().SetSprite(Random.Range(1, 5) + "0001");
         yinfu.transform.localEulerAngles = new Vector3(0, 0, Random.Range(-20, 20));
         yinfu.transform.parent = this.item[currentItem - 1].transform;
@@ -343,7 +343,7 @@ public class PanelItem11 : MonoBehaviour
                         // 音效星星
                         AudioManagerScript.getInstance().playFind();
                         // 特效星星
-                        GameObject star = GameObject.Instantiate(this.starInstantiate) as GameObject;
+                        GameObject star = GameObject.Instantiate(this.starInstantiate);
                         star.transform.position = kvp.Key.transform.position;
                         GameObject.Destroy(star, 1f);
 

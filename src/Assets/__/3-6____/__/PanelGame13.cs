@@ -59,7 +59,7 @@ public class PanelGame13 : MonoBehaviour
         ADControl.getInstance().IsShow = true;
         if (type.Equals("xiuxi"))
         {
-            GameObject panelExit = Instantiate(panelExitInstantiate) as GameObject;
+            GameObject panelExit = Instantiate(panelExitInstantiate);
             panelExit.GetComponent<PanelExit>().initDelegate("xiuxi", (paras, paras2) => {
                 ADControl.getInstance().IsShow = false;
                 if (paras.Equals("quit"))
@@ -72,7 +72,7 @@ public class PanelGame13 : MonoBehaviour
         }
         else
         {
-            GameObject panelPay = Instantiate(panelPayInstantiate) as GameObject;
+            GameObject panelPay = Instantiate(panelPayInstantiate);
             panelPay.GetComponent<PanelPay>().initDelegate(str,string.Empty, (paras, paras2) =>
             {
                 ADControl.getInstance().IsShow = false;
@@ -185,7 +185,7 @@ public class PanelGame13 : MonoBehaviour
         au.clip = clips[key - 1];
         au.Play();
         StartCoroutine(waitToDestroy(au));
-        GameObject yinfu = Instantiate(yinfuInstantiate) as GameObject;
+        GameObject yinfu = Instantiate(yinfuInstantiate);
         yinfu.GetComponent<tk2dSprite>().SetSprite((Random.Range(1,5) + "0001"));
         yinfu.transform.localEulerAngles = new Vector3(0, 0, Random.Range(-20, 20));
         Vector3 vec = Camera.main.ScreenToWorldPoint(Input.mousePosition);
@@ -214,7 +214,7 @@ public class PanelGame13 : MonoBehaviour
         ADControl.getInstance().hideBanner(true);
         ADControl.getInstance().IsCanShowRest = false;
         ADControl.getInstance().IsShow = true;
-        GameObject  panelExit = Instantiate(panelExitInstantiate) as GameObject;
+        GameObject  panelExit = Instantiate(panelExitInstantiate);
         panelExit.GetComponent<PanelExit>().initDelegate("fanhui",(paras,paras2)=> {
             ADControl.getInstance().IsShow = false;
             if (paras.Equals("close"))

@@ -200,7 +200,7 @@ public class PanelItem12 : MonoBehaviour
     /// <param name="currentItem"></param>
     void play(int currentItem)
     {
-        GameObject yinfu = Instantiate(yinfuInstantiate) as GameObject;
+        GameObject yinfu = Instantiate(yinfuInstantiate);
         yinfu.GetComponent<tk2dSprite>().SetSprite((Random.Range(1, 5) + "0001"));
         yinfu.transform.localEulerAngles = new Vector3(0, 0, Random.Range(-20, 20));
         yinfu.transform.parent = item[currentItem - 1].transform;
@@ -355,7 +355,7 @@ public class PanelItem12 : MonoBehaviour
                          {
                              AudioManagerScript.getInstance().playFind();
                              //实例化星星特效，并配置原相关（名字，无碰撞，若有子节点则整理顺序并检查是否拼接完毕）
-                             GameObject star = Instantiate(starInstantiate) as GameObject;
+                             GameObject star = Instantiate(starInstantiate);
                              star.transform.position = kvp.Key.transform.position;
                              Destroy(star, 1f);
                              item.GetComponent<Collider2D>().enabled = true;
