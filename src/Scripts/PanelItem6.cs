@@ -54,20 +54,20 @@ public class PanelItem6 : MonoBehaviour {
              {
                  part1.SetActive(true);
                  List<cutLine> listLine = new List<cutLine>(); ;
-                 int childCount = 1;
+                 int index = 1;
                  int num = 1;
                  while (true)
                  {
-                     Transform part2 = part1.transform.Find("d" + childCount);
-                     Transform part3 = part1.transform.Find("d" + (childCount+1));
+                     Transform part2 = part1.transform.Find("d" + index);
+                     Transform part3 = part1.transform.Find("d" + (index+1));
                      if (part2!=null&&part3!=null)
                      {
 
-                         cutLine cText = new cutLine();
-                        cText.vStart = part2.position;
-                        cText.vEnd = part3.position;
-                         listLine.Add(cText);
-                         childCount += 2;
+                         cutLine line = new cutLine();
+                        line.vStart = part2.position;
+                        line.vEnd = part3.position;
+                         listLine.Add(line);
+                         index += 2;
                      }
                      else
                      {
@@ -125,12 +125,12 @@ public class PanelItem6 : MonoBehaviour {
                      count++;
                      int rand1 = Random.Range(0, al.Count);
                      
-                     Vector3 dict = part1.transform.Find("d" + al[rand1]).position- go.transform.position;
+                     Vector3 dir = part1.transform.Find("d" + al[rand1]).position- go.transform.position;
                      al.RemoveAt(rand1);
-                     dict = dict.normalized;
-                     dict.z = 0;
+                     dir = dir.normalized;
+                     dir.z = 0;
                      yRot += yRot1;
-                     go.GetComponent<Rigidbody2D>().AddForceAtPosition(dict * 4, transform.position);
+                     go.GetComponent<Rigidbody2D>().AddForceAtPosition(dir * 4, transform.position);
                  }
                  al = null;
 

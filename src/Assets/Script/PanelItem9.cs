@@ -57,7 +57,7 @@ public class PanelItem9 : MonoBehaviour {
 				// đường cắt
 				List<cutLine> listLine = new List<cutLine>();
 				int start = 1;
-				int end = 1;
+				int count = 1;
 				while (true)
 				{
 					Transform t1 = o.transform.Find("d" + start);
@@ -76,7 +76,7 @@ public class PanelItem9 : MonoBehaviour {
 						break;
 					}
 
-					end += 1;
+					count += 1;
 				}
 
 				List<SpriteSlicer2DSliceInfo> l = new List<SpriteSlicer2DSliceInfo>();

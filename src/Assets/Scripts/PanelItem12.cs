@@ -84,12 +84,12 @@ public class PanelItem12 : MonoBehaviour
                 _go.SetActive(true);
                 #region 数据源
                 List<cutLine> lineList = new List<cutLine>();
-                int parentNumber = 1;
-                int childCount = 1;
+                int markerIndex = 1;
+                int count = 1;
                 while (true)
                 {
-                    Transform _start = _go.transform.Find("d" + parentNumber);
-                    Transform _end = _go.transform.Find("d" + (parentNumber + 1));
+                    Transform _start = _go.transform.Find("d" + markerIndex);
+                    Transform _end = _go.transform.Find("d" + (markerIndex + 1));
 
                     if (_start != null && _end != null)
                     {
@@ -98,13 +98,13 @@ public class PanelItem12 : MonoBehaviour
                         line.vEnd = _end.position;
                         lineList.Add(line);
 
-                        parentNumber = parentNumber + 2;
+                        markerIndex = markerIndex + 2;
                     }
                     else
                     {
                         break;
                     }
-                    childCount++;
+                    count++;
                 }
                 #endregion
                 //循环切割
@@ -145,9 +145,9 @@ public class PanelItem12 : MonoBehaviour
                 infoList.Clear();
                 infoList = null;
                 //进行力的计算，使碎片产生能量弹开
-                float eachPigfec = 360f / piece.Count;
+                float eachPieceAngle = 360f / piece.Count;
                 float v = 0;
-                int key = 0;
+                int pieceNum = 0;
                 List<int> temp = new List<int>();
                 //用一个list保存随机数的
                 for (int j = 1; j <= piece.Count; j++)
@@ -156,13 +156,13 @@ public class PanelItem12 : MonoBehaviour
                 }
                 foreach (GameObject go in piece.Keys)
                 {
-                    key++;
+                    pieceNum++;
                     int index = Random.Range(0, temp.Count);
                     Vector3 vForce = _go.transform.Find("d" + temp[index]).position - go.transform.position;
                     temp.RemoveAt(index);
                     vForce = vForce.normalized;
                     vForce.z = 0;
-                    v += eachPigfec;
+                    v += eachPieceAngle;
                     go.GetComponent<Rigidbody2D>().AddForceAtPosition(vForce * 4, transform.position);
                 }
                 temp = null;

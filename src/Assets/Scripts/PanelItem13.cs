@@ -104,9 +104,9 @@ public class PanelItem13 : MonoBehaviour {
 				}
 				foreach (GameObject key in piece.Keys) {
 					index2++;
-					int rrr = UnityEngine.Random.Range (0, listRandom.Count);
-					Vector3 v1 = pieceRoot.transform.Find ("d" + listRandom [rrr]).position - key.transform.position;
-					listRandom.RemoveAt (rrr);
+					int randomIndex = UnityEngine.Random.Range (0, listRandom.Count);
+					Vector3 v1 = pieceRoot.transform.Find ("d" + listRandom [randomIndex]).position - key.transform.position;
+					listRandom.RemoveAt (randomIndex);
 					v1 = v1.normalized;
 					v1.z = 0.0f;
 					rot += rotV;

@@ -108,9 +108,9 @@ public class PanelItem2 : MonoBehaviour
                             sliceInfo[k - 1].ChildObjects[m - 1].GetComponent<Rigidbody2D>().gravityScale = 0;
                             sliceInfo[k - 1].ChildObjects[m - 1].GetComponent<Rigidbody2D>().freezeRotation=true;
                             sliceInfo[k - 1].ChildObjects[m - 1].name = "piece";
-                            tk2dUIItem t93ui = sliceInfo[k - 1].ChildObjects[m - 1].AddComponent<tk2dUIItem>();
-                            t93ui.OnDownUIItem += onDownItem;
-                            t93ui.OnReleaseUIItem += onUpItem;
+                            tk2dUIItem ui = sliceInfo[k - 1].ChildObjects[m - 1].AddComponent<tk2dUIItem>();
+                            ui.OnDownUIItem += onDownItem;
+                            ui.OnReleaseUIItem += onUpItem;
                             sliceInfo[k - 1].ChildObjects[m - 1].AddComponent<tk2dUIDragItem>();
                             sliceInfo[k - 1].ChildObjects[m - 1].gameObject.layer = LayerMask.NameToLayer("touch");
                         }

@@ -64,13 +64,13 @@ public class PanelItem4 : MonoBehaviour {
 				int nn = 1;
 				while (true)
 				{
-					Transform sprite1 = obj.transform.Find("d" + ii);
-					Transform sprite2 = obj.transform.Find("d" + (ii + 1));
-					if (sprite1 != null && sprite2 != null)
+					Transform point1 = obj.transform.Find("d" + ii);
+					Transform point2 = obj.transform.Find("d" + (ii + 1));
+					if (point1 != null && point2 != null)
 					{
 						cutLine line = new cutLine();
-						line.vStart = sprite1.position;
-						line.vEnd = sprite2.position;
+						line.vStart = point1.position;
+						line.vEnd = point2.position;
 						list.Add(line);
 						ii = ii + 2;
 					}
@@ -109,9 +109,9 @@ public class PanelItem4 : MonoBehaviour {
 							sliceInfoList[k-1].ChildObjects[z-1].GetComponent<Rigidbody2D>().freezeRotation = true;
 							sliceInfoList[k-1].ChildObjects[z-1].name = "piece";
 
-							tk2dUIItem cc = sliceInfoList[k-1].ChildObjects[z-1].AddComponent<tk2dUIItem>();
-							cc.OnDownUIItem += onDownItem;
-							cc.OnReleaseUIItem += onUpItem;
+							tk2dUIItem ui = sliceInfoList[k-1].ChildObjects[z-1].AddComponent<tk2dUIItem>();
+							ui.OnDownUIItem += onDownItem;
+							ui.OnReleaseUIItem += onUpItem;
 
 							sliceInfoList[k-1].ChildObjects[z-1].AddComponent<tk2dUIDragItem>();
 
@@ -128,26 +128,26 @@ public class PanelItem4 : MonoBehaviour {
 
 				int j_index = 0;
 
-				List<int> testList = new List<int>();
+				List<int> listIndex = new List<int>();
 				for (int m = 1; m <= piece.Count;m++)
 				{
-					testList.Add(m);
+					listIndex.Add(m);
 				}
 
 				foreach (var kvp in piece)
 				{
 					j_index ++ ;
 
-					int index = UnityEngine.Random.Range(0,testList.Count);
-					Vector3 vdir = obj.transform.Find("d"+testList[index]).position - kvp.Key.transform.position;
-					testList.RemoveAt(index);
+					int index = UnityEngine.Random.Range(0,listIndex.Count);
+					Vector3 vdir = obj.transform.Find("d"+listIndex[index]).position - kvp.Key.transform.position;
+					listIndex.RemoveAt(index);
 
 					vdir = vdir.normalized;
 					vdir.z = 0;
 					angle = angle + onceAngle;
 					kvp.Key.GetComponent<Rigidbody2D>().AddForceAtPosition(vdir * 4f, transform.position);
 				}
-				testList = null;
+				listIndex = null;
 			}
 			else
 			{

@@ -104,8 +104,8 @@ public class PanelItem3 : MonoBehaviour {
 				listInfo.Clear();
 				listInfo = null;
 
-				float total = 360/(float)(piece.Count);
-				float toatlAngle = 0;
+				float angleStep = 360/(float)(piece.Count);
+				float totalAngle = 0;
 
 				int index2 = 0;
 
@@ -127,7 +127,7 @@ public class PanelItem3 : MonoBehaviour {
 
 					direction = direction.normalized;
 					direction.z = 0;
-					toatlAngle += total;
+					totalAngle += angleStep;
 					ys.GetComponent<Rigidbody2D>().AddForceAtPosition(direction*4, transform.position);
 				}
 				listIndex = null;

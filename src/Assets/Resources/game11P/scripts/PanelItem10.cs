@@ -57,7 +57,7 @@ public class PanelItem10 : MonoBehaviour {
 				obj.SetActive(true);
 				List<cutLine> lineList=new List<cutLine>();
 				int index=1;
-				int defaultValue=1;
+				int count=1;
 				while(true)
 				{
 					Transform tr1=obj.transform.Find("d"+index);
@@ -73,7 +73,7 @@ public class PanelItem10 : MonoBehaviour {
 					{
 						break;
 					}
-					defaultValue++;
+					count++;
 				}
 
 				List<SpriteSlicer2DSliceInfo> _ss=new List<SpriteSlicer2DSliceInfo>();
@@ -120,10 +120,10 @@ public class PanelItem10 : MonoBehaviour {
 				_ss.Clear();
 				_ss=null;
 
-				float temp1=360f/piece.Count;
-				float temp2=0;
+				float angleStep=360f/piece.Count;
+				float angle=0;
 
-				int temp3=0;
+				int pieceNum=0;
 
 				List<int> list=new List<int>();
 				for(int i2=1;i2<=piece.Count;i2++)
@@ -133,18 +133,18 @@ public class PanelItem10 : MonoBehaviour {
 
 				foreach(GameObject go in piece.Keys)
 				{
-					temp3++;
+					pieceNum++;
 
 					int index1=UnityEngine.Random.Range(0,list.Count);
 
-					Vector3 pos=obj.transform.Find("d"+list[index1]).position-go.transform.position;
+					Vector3 dir=obj.transform.Find("d"+list[index1]).position-go.transform.position;
 
 					list.RemoveAt(index1);
 
-					pos=pos.normalized;
-					pos.z=0;
-					temp2+=temp1;
-					go.GetComponent<Rigidbody2D>().AddForceAtPosition(pos*4,transform.position);
+					dir=dir.normalized;
+					dir.z=0;
+					angle+=angleStep;
+					go.GetComponent<Rigidbody2D>().AddForceAtPosition(dir*4,transform.position);
 				}
 				list=null;
 			}else
