@@ -144,8 +144,8 @@ public class PanelGame7 : MonoBehaviour {
 
     void onDownItem(tk2dUIItem item)
     { 
-        int p =int.Parse(item.gameObject.name.Replace("t", string.Empty));
-        int p1 = 0;
+        int itemNum =int.Parse(item.gameObject.name.Replace("t", string.Empty));
+        int downNum = 0;
 
         Ray ray= Camera.main.ScreenPointToRay(Input.mousePosition);
         RaycastHit rayHit;
@@ -153,16 +153,16 @@ public class PanelGame7 : MonoBehaviour {
         if(Physics.Raycast(ray,out rayHit,200f,mask.value))  
         { 
             GameObject go = rayHit.collider.gameObject;
-            p1 = int.Parse(go.name);
+            downNum = int.Parse(go.name);
         }
         else
         {
 
 
-            p1 = 0;
+            downNum = 0;
         }
          
-        if (p1 == 0)
+        if (downNum == 0)
         {
             return;
         }
@@ -170,29 +170,29 @@ public class PanelGame7 : MonoBehaviour {
 
         AudioSource au = gameObject.AddComponent<AudioSource>();
         au.reverbZoneMix = 0;
-        if (p == 1)
+        if (itemNum == 1)
         {
-            au.clip = clip1s[p1-1];
+            au.clip = clip1s[downNum-1];
         }
-        else if (p == 2)
+        else if (itemNum == 2)
         {
-            au.clip = clip2s[p1-1];
+            au.clip = clip2s[downNum-1];
         }
-        else if (p == 3)
+        else if (itemNum == 3)
         {
-            au.clip = clip3s[p1-1];
+            au.clip = clip3s[downNum-1];
         }
-        else if (p == 4)
+        else if (itemNum == 4)
         {
-            au.clip = clip4s[p1-1];
+            au.clip = clip4s[downNum-1];
         }
-        else if (p == 5)
+        else if (itemNum == 5)
         {
-            au.clip = clip5s[p1-1];
+            au.clip = clip5s[downNum-1];
         }
-        else if (p == 6)
+        else if (itemNum == 6)
         {
-            au.clip = clip6s[p1-1];
+            au.clip = clip6s[downNum-1];
         }
         au.Play();
            StartCoroutine(waitToDestroy(au));

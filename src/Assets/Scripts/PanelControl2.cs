@@ -134,7 +134,7 @@ public class PanelControl2 : MonoBehaviour
 				au.Play();
 			}
 				au.loop=true;
-				float max=au.volume;
+				float startVolume=au.volume;
 				float temp2=0;
 				transform.DOKill(false);
 				if(au.isPlaying==false)
@@ -143,7 +143,7 @@ public class PanelControl2 : MonoBehaviour
 				}
 				transform.DOScaleZ(1,1).OnUpdate(delegate {	
 					temp2 += Time.deltaTime;
-					au.volume = Mathf.Lerp(max,1,temp2/0.5f);
+					au.volume = Mathf.Lerp(startVolume,1,temp2/0.5f);
 				}).OnComplete(delegate {
 					float temp=0;
 					transform.DOScaleZ(1,0.5f).OnUpdate(delegate{

@@ -115,15 +115,15 @@ public class PanelGame13 : MonoBehaviour
                     //得到焦点对象
                     if (go.tag.Equals("item"))
                     {
-                        int be = int.Parse(go.name.Replace("t", string.Empty));
+                        int key = int.Parse(go.name.Replace("t", string.Empty));
                         //判断是否产生变化
-                        if (be == preKey)
+                        if (key == preKey)
                         {
                             return;
                         }
                         else
                         {
-                            preKey = be;
+                            preKey = key;
                             onDownItem(go.GetComponent<tk2dUIItem>()); 
                             //调用事件
                         }

@@ -96,14 +96,14 @@ public class PanelGame3 : MonoBehaviour {
                     GameObject gameObjectHit = hit.collider.gameObject;
                     if (gameObjectHit.tag.Equals("item"))
                     {
-                        int preNum = int.Parse(gameObjectHit.name.Replace("t", string.Empty));
-                        if (preNum == preKey)
+                        int key = int.Parse(gameObjectHit.name.Replace("t", string.Empty));
+                        if (key == preKey)
                         {
                             return;
                         }
                         else
                         {   
-                            preKey = preNum; 
+                            preKey = key; 
                             tk2dUIItem item = gameObjectHit.GetComponent<tk2dUIItem>();
                             onDownItem(item);
 

@@ -99,24 +99,24 @@ public class PanelGame5 : MonoBehaviour {
 					GameObject hitGo = hit.collider.gameObject;
 					if (hitGo.tag.Equals("item"))
 					{
-						int name = 0;
+						int key = 0;
 						currentS = hitGo.name.Substring(0, 1);
 						if (currentS.Equals("a"))
 						{
-							name = int.Parse(hitGo.name.Replace("a", string.Empty));
+							key = int.Parse(hitGo.name.Replace("a", string.Empty));
 						}
 						else
 						{
-							name = int.Parse(hitGo.name.Replace("t", string.Empty));
+							key = int.Parse(hitGo.name.Replace("t", string.Empty));
 						}
 
-						if (name == preKey)
+						if (key == preKey)
 						{
 							
 						}
 						else
 						{
-							preKey = name;
+							preKey = key;
 							onDownItem(hitGo.GetComponent<tk2dUIItem>());
 						}	
 					}

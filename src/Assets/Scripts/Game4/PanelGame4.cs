@@ -116,20 +116,20 @@ public class PanelGame4 : MonoBehaviour {
 	
 	private void onDownItem(tk2dUIItem item){
 		
-		int k = int.Parse(item.gameObject.name.Replace("t",string.Empty));
+		int itemNum = int.Parse(item.gameObject.name.Replace("t",string.Empty));
 		
-		int check = 0;
+		int downNum = 0;
 		
 		Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 		RaycastHit hit;
 		LayerMask mask = 1 << LayerMask.NameToLayer("down");
 		if(Physics.Raycast(ray,out hit,200,mask.value)){
 			GameObject a = hit.collider.gameObject;
-			check = int.Parse(a.name);
+			downNum = int.Parse(a.name);
 		}else{
-			check = 0;
+			downNum = 0;
 		}
-		if(check == 0 ){
+		if(downNum == 0 ){
 			return;
 		}
 		
@@ -138,10 +138,10 @@ public class PanelGame4 : MonoBehaviour {
 		AudioSource audio = gameObject.AddComponent<AudioSource>();
 		audio.reverbZoneMix = 0;
 		
-		if(k == 1){
-			audio.clip = clip1s[check-1];
-		}else if(k == 2){
-			audio.clip = clip2s[check-1];
+		if(itemNum == 1){
+			audio.clip = clip1s[downNum-1];
+		}else if(itemNum == 2){
+			audio.clip = clip2s[downNum-1];
 		}
 		
 		audio.Play();
