@@ -72,7 +72,7 @@ public class PanelGu : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		if(isChange == true){
-			float  right = (Mathf.PingPong(Time.time, 1)/1);
+			float  right = Mathf.PingPong(Time.time, 1);
 			gu.GetComponent<tk2dSprite>().color = Color.Lerp (des, Color.white,right);
 		}
 	}
@@ -87,8 +87,8 @@ public class PanelGu : MonoBehaviour {
 		}
 	}
 	private void onButton(tk2dButton source){
-		int name =int.Parse(source.gameObject.name);
-		if(this.currentKey == name){
+		int key =int.Parse(source.gameObject.name);
+		if(this.currentKey == key){
 			role1.GetComponent<tk2dSpriteAnimator>().Play();
 			role2.GetComponent<tk2dSpriteAnimator>().Play();
 			touchButtonCount++;
@@ -99,36 +99,36 @@ public class PanelGu : MonoBehaviour {
 			}
 			init();
 		}
-		AudioManagerScript.getInstance ().playGu (name);
-		GameObject	txGO = Instantiate(guTXInstantiate,buttons [name- 1].transform.position ,gameObject.transform.rotation);
-		if (name == 1) {
+		AudioManagerScript.getInstance ().playGu (key);
+		GameObject	txGO = Instantiate(guTXInstantiate,buttons [key- 1].transform.position ,gameObject.transform.rotation);
+		if (key == 1) {
 			txGO.transform.GetComponent<tk2dSprite>().color = new Color (131.0f/255.0f,111.0f/255.0f,1);
 			txGO.transform.localScale = new Vector3(1,1,1);
-		} else if (name == 2) {
+		} else if (key == 2) {
 			txGO.transform.GetComponent<tk2dSprite>().color =Color.green;
 			txGO.transform.localScale = new Vector3(1,1,1);
-		} else if (name == 3) {
+		} else if (key == 3) {
 			role2.GetComponent<tk2dSpriteAnimator>().Play();
 			role2.transform.DOKill(true);
 			role2.transform.DOLocalMoveY(1.44f,0.2f).SetLoops(2,LoopType.Yoyo);
 			txGO.transform.GetComponent<tk2dSprite>().color =Color.red;
 			txGO.transform.localScale = new Vector3(1.05f,1.05f,1);
-		} else if (name == 4) {
+		} else if (key == 4) {
 			txGO.transform.GetComponent<tk2dSprite>().color =Color.cyan;
 			txGO.transform.localScale = new Vector3(0.9f,0.9f,1);
-		} else if (name == 5) {
+		} else if (key == 5) {
 			txGO.transform.GetComponent<tk2dSprite>().color =new Color (160.0f/255.0f,32.0f/255.0f,240.0f/255.0f);
 			txGO.transform.localScale = new Vector3(1.4f,1.4f,1);
 			txGO.transform.position-=new Vector3(0,0.1f,0);
-		} else if (name == 6) {
+		} else if (key == 6) {
 			txGO.transform.GetComponent<tk2dSprite>().color =Color.yellow;
 			txGO.transform.localScale = new Vector3(1.3f,1.3f,1);
 			t1.transform.DOPunchRotation(new Vector3(0,0,2),2.0f,4,1);
-		} else if (name == 7) {
+		} else if (key == 7) {
 			txGO.transform.GetComponent<tk2dSprite>().color =Color.yellow;
 			txGO.transform.localScale = new Vector3(1.04f,1.04f,1);
 			t3.transform.DOPunchRotation(new Vector3(0,0,3),1.5f,3,1);
-		} else if (name == 8) {
+		} else if (key == 8) {
 			txGO.transform.GetComponent<tk2dSprite>().color =Color.yellow;
 			txGO.transform.localScale = new Vector3(1.43f,1.43f,1);
 			t4.transform.DOPunchRotation(new Vector3(0,0,2),3.0f,5,1);

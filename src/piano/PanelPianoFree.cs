@@ -28,8 +28,7 @@ public class PanelPianoFree : MonoBehaviour
             fish.transform.localScale = new Vector3(-fish.transform.localScale.x, 1, 1);
         });
 
-        GameObject androidTable = GameObject.FindGameObjectWithTag("Android");
-        androidTable.SendMessage("UTAshowTableScreen", "play");
+        GameObject.FindGameObjectWithTag("Android").SendMessage("UTAshowTableScreen", "play");
 	}
 
     int currentSongNum = 1;
@@ -126,9 +125,9 @@ public class PanelPianoFree : MonoBehaviour
             role3.GetComponent<tk2dSpriteAnimator>().Play();
             StartCoroutine("waitRole3");
         }
-        Vector3 temp2 = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-        temp2.z = 0;
-        Instantiate(touchInstantiate, temp2, transform.localRotation);
+        Vector3 touchPoint = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+        touchPoint.z = 0;
+        Instantiate(touchInstantiate, touchPoint, transform.localRotation);
 
         AudioSource au = this.gameObject.AddComponent<AudioSource>();
         au.clip = array[index];

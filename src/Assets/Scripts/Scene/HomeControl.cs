@@ -58,28 +58,28 @@ public class HomeControl : MonoBehaviour
 	void OnEnable ()
 	{
 		for (int i = 1; i <= yinfus.Length; i++) {
-			yinfus [i - 1].GetComponent<tk2dButton> ().ButtonDownEvent += onYinFf; 
+			yinfus [i - 1].GetComponent<tk2dButton> ().ButtonDownEvent += onYinfu; 
 		}
 	}
 
 	void OnDisable ()
 	{
 		for (int i = 1; i <= yinfus.Length; i++) {
-			yinfus [i - 1].GetComponent<tk2dButton> ().ButtonDownEvent -= onYinFf; 
+			yinfus [i - 1].GetComponent<tk2dButton> ().ButtonDownEvent -= onYinfu; 
 		}
 	}
 
-	void onYinFf (tk2dButton soucre)
+	void onYinfu (tk2dButton source)
 	{
 		AudioManagerScript.getInstance ().playYinfu ();
-		soucre.gameObject.GetComponent<tk2dButton> ().enabled = false;
-		soucre.transform.DOScale (new Vector3 (1f, 1f, 1f), 1f).OnUpdate (() => {
-			soucre.gameObject.GetComponent<tk2dSprite> ().color -= new Color (0f, 0f, 0f, 0.02f);
+		source.gameObject.GetComponent<tk2dButton> ().enabled = false;
+		source.transform.DOScale (new Vector3 (1f, 1f, 1f), 1f).OnUpdate (() => {
+			source.gameObject.GetComponent<tk2dSprite> ().color -= new Color (0f, 0f, 0f, 0.02f);
 		}).OnComplete (() => {
-			soucre.transform.DOScale (new Vector3 (1f, 1f, 1f), 1f).OnUpdate (() => {
-				soucre.gameObject.GetComponent<tk2dSprite> ().color += new Color (0f, 0f, 0f, 0.02f);
+			source.transform.DOScale (new Vector3 (1f, 1f, 1f), 1f).OnUpdate (() => {
+				source.gameObject.GetComponent<tk2dSprite> ().color += new Color (0f, 0f, 0f, 0.02f);
 			}).OnComplete (() => {
-				soucre.gameObject.GetComponent<tk2dButton> ().enabled = true;	
+				source.gameObject.GetComponent<tk2dButton> ().enabled = true;	
 			});
 		});
 

@@ -156,13 +156,13 @@ public class PanelHome : MonoBehaviour
 		}
 	}
 
-	void onButton(tk2dUIItem soucre)
+	void onButton(tk2dUIItem source)
 	{
     MainJson.getInstance().Callback -= onJsonCallBack;
 
     if (isFeed)
         {
-        canvasNum = soucre.gameObject.name.Substring(6, soucre.gameObject.name.Length - 6);
+        canvasNum = source.gameObject.name.Substring(6, source.gameObject.name.Length - 6);
         if (canvasNum.Equals("6")) {
           ADControl.getInstance().IsCanShowRest = false;
           AudioManagerScript.getInstance().playButton();
@@ -176,7 +176,7 @@ public class PanelHome : MonoBehaviour
 
     LockScreen.getInstance().lockAll();
 
-        canvasNum = soucre.gameObject.name.Substring(6, soucre.gameObject.name.Length - 6);
+        canvasNum = source.gameObject.name.Substring(6, source.gameObject.name.Length - 6);
 
     UnityControl.Statistics("open_scene", "scene"+canvasNum);
 
@@ -188,8 +188,8 @@ public class PanelHome : MonoBehaviour
 		ADControl.getInstance().PanelRestShowCallBack -= onPanelRestShow;
 		ADControl.getInstance().HomeButtonCallBack -= onHomeButton;
 		ADControl.getInstance().IsCanShowRest = false;
-		GameObject push = Instantiate(panelLoadingInstantiate);
-		push.GetComponent<PanelLoading>().initDelegate(delegate(string paras) {
+		GameObject panelLoading = Instantiate(panelLoadingInstantiate);
+		panelLoading.GetComponent<PanelLoading>().initDelegate(delegate(string paras) {
 			if (paras.Equals("close")) {
 				AudioManagerScript.getInstance().stopEffectCommon(1);
 	            AudioManagerScript.getInstance().playBG(false);
