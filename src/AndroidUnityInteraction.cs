@@ -76,7 +76,6 @@ public class AndroidUnityInteraction : MonoBehaviour {
     }
 
     IEnumerator LoadSoundAsset(byte[] decryptedData) {
-        Dictionary<string, AudioClip> effect = new Dictionary<string, AudioClip>();
         AssetBundle bundle = AssetBundle.LoadFromMemory(decryptedData);
         AudioManagerScript.getInstance().setEffectCommon(bundle);
         bundle.Unload(false);
@@ -100,8 +99,7 @@ public class AndroidUnityInteraction : MonoBehaviour {
     }
 
     private byte[] Decryption(byte[] data) {
-        int length = data.Length;
-        byte[] bytes = new byte[length];
+        byte[] bytes = new byte[data.Length];
         for (int i = 0; i < data.Length; i++) {
             bytes[i] = data[i];
         }
@@ -113,9 +111,8 @@ public class AndroidUnityInteraction : MonoBehaviour {
     }
 
     private void packXor(byte[] _data, int _len, string _pstr) {
-        int length = _len;
         int num = 0;
-        for (int i = 0; i < length; i++) {
+        for (int i = 0; i < _len; i++) {
             if (num >= _pstr.Length) {
                 num = 0;
             }

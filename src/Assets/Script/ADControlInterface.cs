@@ -290,8 +290,7 @@ public class ADControlInterface : MonoBehaviour {
     {
         if (ADControl.getInstance().TouchTime > 0)
         {
-            float time = ADControl.getInstance().TouchTime;
-            this.Invoke("onShowExit", time);
+            this.Invoke("onShowExit", ADControl.getInstance().TouchTime);
         }
     }
     void stopTimer()

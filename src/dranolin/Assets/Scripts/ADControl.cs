@@ -965,11 +965,11 @@ public class ADControl
         }
     }
 
-    public void ShowFeeds(string ur)
+    public void ShowFeeds(string url)
     {
         if (!AndroidControl.isClear)
         {
-            AndroidControl.SafeCall("showFeeds", ur);
+            AndroidControl.SafeCall("showFeeds", url);
         }
     }
     #endregion
